@@ -1,0 +1,10 @@
+namespace ReasonLauncher
+{
+    using FabricGUI;
+
+    internal class Rendering
+    {
+        public Rendering()
+        { }
+    }
+}
