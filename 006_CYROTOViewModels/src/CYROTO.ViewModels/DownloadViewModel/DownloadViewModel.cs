@@ -23,6 +23,13 @@ namespace CYROTO.ViewModels
 
         #endregion
 
+        public DownloadViewModel()
+        {
+            _clProtectedApi = new ProtectedApiClient();
+            _tokenController = new TokenController(new IdentityServerClient());
+            _downloadHelper = new DownloadHelper(_clProtectedApi);
+        }
+
         public async Task<bool> CheckIfNewVersionExist()
         {
             var accessToken = await _tokenController.GetToken();

@@ -20,6 +20,12 @@ namespace CYROTO.ViewModels
 
         #endregion
 
+        public LauncherInstallerViewModel()
+        {
+            _clProtectedApi = new ProtectedApiClient();
+            _downloadHelper = new DownloadHelper(_clProtectedApi);
+        }
+
         // REM donwload launcher
 
         public async Task<(bool status, string version)> CheckIfNewInstallerVersionExist()
@@ -34,7 +40,7 @@ namespace CYROTO.ViewModels
 
             var ret = await _clProtectedApi.CheckIfNewInstallerVersionExist(clientVersion);
             // REM Just to revert returns types
-            return (ret.isNewVersionExist, ret.version);
+            return (ret.status, ret.result);
         }
 
         public async Task<bool> DownloadLauncherInstaller(IProgress<float> progress, string basePath)

@@ -28,6 +28,14 @@ namespace CYROTO.ViewModels
 
         #endregion
 
+        public MainWindowViewModel()
+        {
+            _clIdentityServer = new IdentityServerClient();
+            _clProtectedApi = new ProtectedApiClient();
+            _tokenController = new TokenController(_clIdentityServer);
+            _downloadHelper = new DownloadHelper(_clProtectedApi);
+        }
+
         public async Task<bool> InitializeApp()
         {
             try

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -39,7 +40,7 @@ namespace CYROTO.ViewModels.Helper
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, fileBytes);
 
-                DateTime dateOfCreate = Convert.ToDateTime(actualManifest.update);
+                DateTime dateOfCreate = DateTime.ParseExact(actualManifest.update, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 File.SetCreationTime(path, dateOfCreate);
 
 
@@ -159,7 +160,7 @@ namespace CYROTO.ViewModels.Helper
                 File.WriteAllBytes(path, fileBytes);
                 Debug.WriteLine(sw.Elapsed.TotalMinutes + ":" + sw.Elapsed.Seconds);
 
-                DateTime dateOfCreate = Convert.ToDateTime(actualManifest.update);
+                DateTime dateOfCreate = DateTime.ParseExact(actualManifest.update, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 File.SetCreationTime(path, dateOfCreate);
 
 
@@ -217,7 +218,7 @@ namespace CYROTO.ViewModels.Helper
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, fileBytes);
 
-                DateTime dateOfCreate = Convert.ToDateTime(actualManifest.update);
+                DateTime dateOfCreate = DateTime.ParseExact(actualManifest.update, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 File.SetCreationTime(path, dateOfCreate);
 
                 return true;

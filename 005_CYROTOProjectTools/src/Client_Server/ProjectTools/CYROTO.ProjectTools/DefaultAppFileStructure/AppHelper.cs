@@ -144,6 +144,9 @@ namespace CYROTO.ProjectTools
         {
             try
             {
+                if (!OperatingSystem.IsWindows())
+                    return Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
+
                 RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64bit ? RegistryView.Registry64 : RegistryView.Registry32);
                 RegistryKey softwareKey = key.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
                 string[] ar = softwareKey.GetSubKeyNames();

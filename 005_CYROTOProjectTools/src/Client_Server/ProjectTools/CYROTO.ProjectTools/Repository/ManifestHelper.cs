@@ -109,7 +109,7 @@ namespace WebServerApi.Helpers
 
                     if (!actualList.Any())
                     {
-                        actualMainFile.state = ManifestFileState.Add;
+                        actualMainFile.state = ManifestFileState.ADD;
                         manifestDif.manifestFiles.Add(actualMainFile);
                         continue;
                     }
@@ -121,12 +121,12 @@ namespace WebServerApi.Helpers
                     if (!actualList.Any())
                         continue;
 
-                    actualList.ToList().ForEach(x => x.state = ManifestFileState.Update);
+                    actualList.ToList().ForEach(x => x.state = ManifestFileState.UPDATE);
                     manifestDif.manifestFiles.AddRange(actualList);
                 }
 
                 var existeInSecondButNotManiFiles = secondForCompare.manifestFiles.Where(x => x.isChecked == false);
-                existeInSecondButNotManiFiles.ToList().ForEach(x => x.state = ManifestFileState.Remove);
+                existeInSecondButNotManiFiles.ToList().ForEach(x => x.state = ManifestFileState.REMOVE);
                 if (existeInSecondButNotManiFiles.Any())
                     manifestDif.manifestFiles.AddRange(existeInSecondButNotManiFiles);
 
@@ -146,10 +146,10 @@ namespace WebServerApi.Helpers
 
         public static string GetLocation(string basePath, ManifestFile manifest)
         {
-            string otherLocation = string.IsNullOrEmpty(manifest.location) ? "" : manifest.location + "\\";
-            string location = basePath + "\\" + otherLocation + manifest.name;
+            string otherLocation = string.IsNullOrEmpty(manifest.location) ? "" : manifest.location + Path.DirectorySeparatorChar;
+            string location = basePath + Path.DirectorySeparatorChar + otherLocation + manifest.name;
 
-            string fullBase = Path.GetFullPath(basePath + "\\");
+            string fullBase = Path.GetFullPath(basePath + Path.DirectorySeparatorChar);
             string fullLocation = Path.GetFullPath(location);
             if (!fullLocation.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase) || fullLocation.Length == fullBase.Length)
                 throw new ArgumentException("Manifest entry points outside of the base folder.", nameof(manifest));

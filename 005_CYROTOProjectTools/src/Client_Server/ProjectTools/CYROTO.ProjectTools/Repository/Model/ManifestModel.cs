@@ -36,8 +36,8 @@ namespace WebServerApi.Model
 
     public enum ManifestFileState
     {
-        Update,
-        Remove,
-        Add
+        UPDATE,
+        REMOVE,
+        ADD
     }
 }
