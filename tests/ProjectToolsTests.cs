@@ -44,7 +44,9 @@ public class ProjectToolsTests
         string clientManifest = ManifestHelper.CreateActualAppManifest(client);
         var difference = ManifestHelper.DeserializeCollection(ManifestHelper.CompareManifests(serverManifest, clientManifest)).manifestFiles;
         Assert.Equal(ManifestFileState.ADD, difference.Find(x => x.name == "b.txt").state);
-        Assert.Equal(ManifestFileState.UPDATE, difference.Find(x => x.name == "changed.txt").state);
+        var changed = difference.Find(x => x.name == "changed.txt");
+        Assert.Equal(ManifestFileState.UPDATE, changed.state);
+        Assert.Equal("11", changed.size);
         Assert.Equal(ManifestFileState.REMOVE, difference.Find(x => x.name == "old.txt").state);
         Assert.DoesNotContain(difference, x => x.name == "a.txt");
 

@@ -121,8 +121,8 @@ namespace WebServerApi.Helpers
                     if (!actualList.Any())
                         continue;
 
-                    actualList.ToList().ForEach(x => x.state = ManifestFileState.UPDATE);
-                    manifestDif.manifestFiles.AddRange(actualList);
+                    actualMainFile.state = ManifestFileState.UPDATE;
+                    manifestDif.manifestFiles.Add(actualMainFile);
                 }
 
                 var existeInSecondButNotManiFiles = secondForCompare.manifestFiles.Where(x => x.isChecked == false);
