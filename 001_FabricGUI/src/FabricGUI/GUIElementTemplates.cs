@@ -511,7 +511,7 @@ namespace FabricGUI
                 {
                     case MouseAction.leftClick:
                         if (url != "" && url != null)
-                            System.Diagnostics.Process.Start(url);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
                         break;
                 }
             }

@@ -15,6 +15,7 @@ public static class Program
     [STAThread]
     private static void Main()
     {
+        log4net.Config.XmlConfigurator.Configure(log4net.LogManager.GetRepository(System.Reflection.Assembly.GetEntryAssembly()), new System.IO.FileInfo(System.Reflection.Assembly.GetEntryAssembly().Location + ".config"));
         using (var core = new Core())
         {
             core.Run();

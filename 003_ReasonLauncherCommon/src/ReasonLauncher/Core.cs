@@ -82,20 +82,14 @@ namespace ReasonLauncher
             graphics.PreferredBackBufferWidth = 840;
             graphics.PreferredBackBufferHeight = 500;
 
-            var ptrWnd = Window.Handle;
-            var nativeWnd = System.Windows.Forms.Control.FromHandle(ptrWnd);
-            var wf = nativeWnd.FindForm();
-
             IsMouseVisible = true;
-            wf.WindowState = System.Windows.Forms.FormWindowState.Normal;
-            wf.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            Window.IsBorderless = true;
             graphics.ApplyChanges();
         }
 
         protected override void Initialize()
         {
-            var form = (System.Windows.Forms.Form)System.Windows.Forms.Control.FromHandle(Window.Handle);
-            form.KeyPress += this.Window_TextInput;
+            Window.TextInput += Window_TextInput;
 
             downloadVMinterface = new DownloadViewModel();
             mainVMinterface = new MainWindowViewModel();
@@ -125,10 +119,10 @@ namespace ReasonLauncher
             switch (gameType)
             {
                 case GameType.Zero_falls:
-                    if (File.Exists(@"app\Zero Falls\CYROTO.exe"))
+                    if (File.Exists(Path.Combine("app", "Zero Falls", "CYROTO.exe")))
                     {
                         var startInfo = new ProcessStartInfo();
-                        startInfo.WorkingDirectory = @"app\Zero Falls";
+                        startInfo.WorkingDirectory = Path.Combine("app", "Zero Falls");
                         startInfo.FileName = "CYROTO.EXE";
                         Process.Start(startInfo);
                     }
@@ -138,10 +132,10 @@ namespace ReasonLauncher
                     }
                     break;
                 case GameType.Zero_falls_demo:
-                    if (File.Exists(@"demo\Zero Falls Demo\CYROTO.exe"))
+                    if (File.Exists(Path.Combine("demo", "Zero Falls Demo", "CYROTO.exe")))
                     {
                         var startInfo = new ProcessStartInfo();
-                        startInfo.WorkingDirectory = @"demo\Zero Falls Demo";
+                        startInfo.WorkingDirectory = Path.Combine("demo", "Zero Falls Demo");
                         startInfo.FileName = "CYROTO.EXE";
                         Process.Start(startInfo);
                     }
@@ -311,10 +305,10 @@ namespace ReasonLauncher
             switch (gameType)
             {
                 case GameType.Zero_falls:
-                    Process.Start("explorer.exe", @"app\Zero Falls");
+                    Process.Start("explorer.exe", Path.Combine("app", "Zero Falls"));
                     break;
                 case GameType.Zero_falls_demo:
-                    Process.Start("explorer.exe", @"demo\");
+                    Process.Start("explorer.exe", "demo" + Path.DirectorySeparatorChar);
                     break;
             }
         }
@@ -343,7 +337,7 @@ namespace ReasonLauncher
             selectorCanvas.AddCheckBoxAdv("test", Assets.demo_ic, 12, 12, selectorWidth - 24, selectorWidth - 24, SwitchToDemo, Color.Black);
             selectorCanvas.selectorID = 0;
 
-            GuiElement middleCanvas = baseCanvas.AddCanvas("Middle wrap", Assets.white, 0, 0, middleWidth, windowHeight, SortType.horizontal, btTransparent);
+            GuiElement middleCanvas = baseCanvas.AddCanvas("Middle wrap", Assets.white, 0, 0, middleWidth, windowHeight, SortType.none, btTransparent);
 
             downloadCanvas = middleCanvas.AddCanvas("Ready canvas", Assets.white,
                 (middleWidth / 2) - (launchButtonWidth / 2), 18, launchButtonWidth, 107, SortType.horizontalcenter, new Color(0, 0, 0, 20));
@@ -365,7 +359,7 @@ namespace ReasonLauncher
             checkForUpdate = (BasicButton)patchCanvas.AddButton("Patch", Assets.buttonGeneral, 0, 0, launchButtonWidth, 37, Action_Download, null, Assets.FF14, new Color(1f, 0.796f, 0.18f, 1f), 4);
             patchCanvas.setVisibilityFadeSelf(false);
 
-            GuiElement previewCanvas = baseCanvas.AddCanvas("Preview Canvas", Assets.white, 0, 0, windowWidth - middleWidth - selectorWidth, windowHeight, SortType.horizontal, btTransparent);
+            GuiElement previewCanvas = baseCanvas.AddCanvas("Preview Canvas", Assets.white, 0, 0, windowWidth - middleWidth - selectorWidth, windowHeight, SortType.none, btTransparent);
             GuiElement controlPanel = previewCanvas.AddCanvas("Control panel", Assets.white, 418, 4, 124, 28, SortType.free, btTransparent);
             userButton = (BasicButton)controlPanel.AddButton("User", Assets.white, 0, 0, 60, 28, Action_Open, null, Assets.FF12, highlightWTFcolor);
             userButton.baseColor = new Color(197, 250, 255, 20);
@@ -439,23 +433,23 @@ namespace ReasonLauncher
 
         public void Action_ForgottenPassword(object sender)
         {
-            Process.Start("http://store.gamestudio.example/passwordrecovery");
+            Process.Start(new ProcessStartInfo("http://store.gamestudio.example/passwordrecovery") { UseShellExecute = true });
         }
 
         public void Action_CreateAccount(object sender)
         {
-            Process.Start("http://store.gamestudio.example/register");
+            Process.Start(new ProcessStartInfo("http://store.gamestudio.example/register") { UseShellExecute = true });
         }
 
 
         public void Action_VisitStore(object sender)
         {
-            Process.Start("http://store.gamestudio.example");
+            Process.Start(new ProcessStartInfo("http://store.gamestudio.example") { UseShellExecute = true });
         }
 
         public void Action_VisitSteam(object sender)
         {
-            Process.Start("https://store.steampowered.com/app/392080");
+            Process.Start(new ProcessStartInfo("https://store.steampowered.com/app/392080") { UseShellExecute = true });
         }
 
         public void Action_Offline(object sender)
@@ -464,9 +458,9 @@ namespace ReasonLauncher
             SwitchToOffline();
         }
 
-        private void Window_TextInput(object sender, System.Windows.Forms.KeyPressEventArgs e)
+        private void Window_TextInput(object sender, TextInputEventArgs e)
         {
-            InputChar(e.KeyChar);
+            InputChar(e.Character);
         }
 
         public void InputChar(char character)
@@ -491,12 +485,12 @@ namespace ReasonLauncher
 
 
 
+        [System.Runtime.InteropServices.DllImport("libSDL2-2.0.so.0")]
+        private static extern void SDL_MinimizeWindow(IntPtr window);
+
         private void Action_Minimalize(object sender)
         {
-            var ptrWnd = Window.Handle;
-            var nativeWnd = System.Windows.Forms.Control.FromHandle(ptrWnd);
-            var wf = nativeWnd.FindForm();
-            wf.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+            SDL_MinimizeWindow(Window.Handle);
         }
 
         async private void Action_CheckUpdate(object sender)
@@ -647,7 +641,7 @@ namespace ReasonLauncher
 
         public void LoadSteamView()
         {
-            var path = Directory.GetCurrentDirectory() + "\\patch";
+            var path = Path.Combine(Directory.GetCurrentDirectory(), "patch");
 
             if (Directory.Exists(path))
             {
@@ -797,7 +791,7 @@ namespace ReasonLauncher
                 {
                     if (inpField.hasFocus)
                     {
-                        inpField.inputFieldValue = System.Windows.Clipboard.GetText();
+                        inpField.inputFieldValue = TextCopy.ClipboardService.GetText();
                     }
                 }
             }
