@@ -49,6 +49,29 @@ public class FabricGUITests
     }
 
     [Fact]
+    public void ControlsAddedToAVerticalCanvasStackAndTakeClicks()
+    {
+        var font = MonoFont();
+        var clicked = new List<string>();
+        var canvas = new Canvas("Base", null, 10, 20, 0, 0, 300, 400, SortType.vertical);
+        var textBox = canvas.AddTextBox("news line one two", font, 5, 2, 100, 30, Color.White, VerticalAlignment.top, 0, 0.5f, 4, 0.5f);
+        var staticText = canvas.AddTextBoxStatic("static text", font, 5, 2, 100, 30, Color.White, VerticalAlignment.center, 0, 4);
+        var highlight = canvas.AddHighlightButton("Highlight", null, 5, 2, 100, 40, x => clicked.Add(x.name), Rectangle.Empty, Rectangle.Empty, Rectangle.Empty, Color.White, Color.White);
+        var advanced = canvas.AddAdvancedButton("Advanced", null, Rectangle.Empty, Rectangle.Empty, 5, 2, 100, 40, x => clicked.Add(x.name), font, Color.White);
+        canvas.addSlider("Slider", null, null, 5, 2, 100, 20, 0, 10, x => clicked.Add(x.name), font);
+
+        Assert.Equal(new[] { 22, 54, 86, 128, 170 }, canvas.elementList.Select(x => x.region.Y).ToArray());
+        Assert.All(canvas.elementList, x => Assert.Equal(15, x.region.X));
+
+        canvas.mouseCheck(new Rectangle(50, 100, 1, 1), MouseAction.leftbuttondown);
+        canvas.mouseCheck(new Rectangle(50, 140, 1, 1), MouseAction.hover);
+        canvas.update(0.1f, new Rectangle(50, 140, 1, 1), MouseAction.hover);
+        Assert.Equal(new[] { "Highlight" }, clicked);
+        canvas.mouseCheck(new Rectangle(50, 140, 1, 1), MouseAction.leftClick);
+        Assert.Equal(new[] { "Highlight", "Advanced" }, clicked);
+    }
+
+    [Fact]
     public void AlphaNumericInputFieldTakesLettersDigitsSpaceUnderscoreDashAndBackspace()
     {
         var field = new InputField("Enter login", null, 0, 0, 0, 0, 100, 20, null, null, Color.White, TextInputType.AlphaNumeric);

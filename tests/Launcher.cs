@@ -35,7 +35,7 @@ public sealed class Launcher : IDisposable
         for (int i = 0; i < 300 && Window == null; i++)
         {
             Thread.Sleep(100);
-            Window = Run("xdotool", $"search --pid {Process.Id}").Split('\n').LastOrDefault(x => x != "");
+            Window = Run("xdotool", $"search --onlyvisible --pid {Process.Id}").Split('\n').LastOrDefault(x => x != "");
         }
         Thread.Sleep(1500);
         Run("xdotool", $"windowfocus --sync {Window}");
@@ -82,7 +82,7 @@ public sealed class Launcher : IDisposable
 
     public void Key(string key) => Xdotool($"key --delay 150 {key}");
 
-    public string Pixel(int x, int y) => Run("import", $"-window {Window} -crop 1x1+{x}+{y} -depth 8 txt:-").Split('#')[2].Substring(0, 6);
+    public string Pixel(int x, int y) => Run("timeout", $"10 import -window {Window} -crop 1x1+{x}+{y} -depth 8 txt:-").Split('#')[2].Substring(0, 6);
 
     public bool PopupOpen => Pixel(271, 125) == "1F292D";
 
