@@ -92,16 +92,20 @@ public class DownloadTests : IDisposable
         var download = new DownloadViewModel();
         Assert.True(await new MainWindowViewModel().Login("player", "secret", false));
         var extras = (await download.GetExtrasManifest(null, null)).manifestFiles;
-        Assert.Equal(Directory.GetFiles(Path.Combine(ServerData, "extras")).Select(Path.GetFileName).OrderBy(x => x), extras.Select(x => x.name).OrderBy(x => x));
+        string serverExtras = Path.Combine(ServerData, "extras");
+        var serverFiles = Directory.GetFiles(serverExtras, "*", SearchOption.AllDirectories).Select(x => Path.GetRelativePath(serverExtras, x)).OrderBy(x => x).ToArray();
+        Assert.Equal(serverFiles.Select(Path.GetFileName).OrderBy(x => x), extras.Select(x => x.name).OrderBy(x => x));
 
-        string folder = Path.GetFullPath("extras") + Path.DirectorySeparatorChar;
-        Assert.True(await download.DownloadExtras(extras[0], folder));
-        Assert.Equal(File.ReadAllBytes(Path.Combine(ServerData, "extras", extras[0].name)), File.ReadAllBytes(Path.Combine("extras", extras[0].name)));
+        string folder = Path.GetFullPath("extras");
+        foreach (var extra in extras)
+            Assert.True(await download.DownloadExtras(extra, folder));
+        foreach (string file in serverFiles)
+            Assert.Equal(File.ReadAllBytes(Path.Combine(serverExtras, file)), File.ReadAllBytes(Path.Combine("extras", file)));
         Assert.False(await download.DownloadExtras(extras[0], folder));
 
         var outside = new ManifestFile { location = "../../app", name = "CYROTO.exe" };
         await Assert.ThrowsAnyAsync<Exception>(() => download.DownloadExtras(outside, folder));
-        Assert.Equal(new[] { Path.Combine(".", "extras", extras[0].name) }, Directory.GetFiles(".", "*", SearchOption.AllDirectories));
+        Assert.Equal(serverFiles.Select(x => Path.Combine(".", "extras", x)), Directory.GetFiles(".", "*", SearchOption.AllDirectories).OrderBy(x => x));
     }
 
     [Fact]

@@ -59,8 +59,9 @@ public class FabricGUITests
         var highlight = canvas.AddHighlightButton("Highlight", null, 5, 2, 100, 40, x => clicked.Add(x.name), Rectangle.Empty, Rectangle.Empty, Rectangle.Empty, Color.White, Color.White);
         var advanced = canvas.AddAdvancedButton("Advanced", null, Rectangle.Empty, Rectangle.Empty, 5, 2, 100, 40, x => clicked.Add(x.name), font, Color.White);
         canvas.addSlider("Slider", null, null, 5, 2, 100, 20, 0, 10, x => clicked.Add(x.name), font);
+        canvas.AddImage("Image", null, 5, 2, 100, 20, Color.White);
 
-        Assert.Equal(new[] { 22, 54, 86, 128, 170 }, canvas.elementList.Select(x => x.region.Y).ToArray());
+        Assert.Equal(new[] { 22, 54, 86, 128, 170, 192 }, canvas.elementList.Select(x => x.region.Y).ToArray());
         Assert.All(canvas.elementList, x => Assert.Equal(15, x.region.X));
 
         canvas.mouseCheck(new Rectangle(50, 100, 1, 1), MouseAction.leftbuttondown);

@@ -647,7 +647,6 @@ namespace FabricGUI
             this.height = height;
             this.offsetX = offsetX;
             this.offsetY = offsetY;
-            charSize = font.MeasureString("T");
             this.baseColor = color;
             this.previewBaseColor = new Color(196, 250, 255, 80);
 

@@ -201,13 +201,13 @@ namespace CYROTO.ViewModels
             if (fileBytes == null)
                 return false;
 
-            if (!Directory.Exists(Path.GetDirectoryName(path)))
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-
             string extrasFolder = path;
             path = ManifestHelper.GetLocation(path, manifest);
             if (!IsInsideFolder(extrasFolder, path))
                 return false;
+
+            if (!Directory.Exists(Path.GetDirectoryName(path)))
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
             bool exist = await Task.Run(() => File.Exists(path));
 
             if (exist)
