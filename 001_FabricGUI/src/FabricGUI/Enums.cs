@@ -54,9 +54,6 @@ namespace FabricGUI
 
     public enum ImageType
     {
-        PNG,
-        JPG,
-        BMP,
         concrete
     }
 }
