@@ -704,6 +704,7 @@ namespace FabricGUI
 
         public override void Draw(SpriteBatch spriteBatch)
         {
+            spriteBatch.Draw(textureBase, region, baseColor);
         }
     }
 }
