@@ -27,8 +27,9 @@ public class ProjectToolsTests
     [Fact]
     public void ManifestListsEachFileAndComparesFolders()
     {
-        string server = Folder("a.txt", Path.Combine("sub", "b.txt"), "changed.txt");
-        string client = Folder("a.txt", "old.txt");
+        string server = Folder("a.txt", Path.Combine("sub", "b.txt"), "changed.txt", "dated.txt");
+        string client = Folder("a.txt", "old.txt", "dated.txt");
+        File.SetCreationTime(Path.Combine(client, "dated.txt"), new DateTime(2020, 1, 2, 3, 4, 5));
         File.WriteAllText(Path.Combine(client, "changed.txt"), "other size");
         File.SetLastWriteTime(Path.Combine(client, "changed.txt"), new DateTime(2020, 1, 2, 3, 4, 5));
         File.SetLastWriteTime(Path.Combine(client, "a.txt"), File.GetCreationTime(Path.Combine(server, "a.txt")));
@@ -36,7 +37,7 @@ public class ProjectToolsTests
         string serverManifest = ManifestHelper.CreateActualAppManifest(server);
         var files = ManifestHelper.DeserializeCollection(serverManifest).manifestFiles;
         var sub = files.Find(x => x.name == "b.txt");
-        Assert.Equal(3, files.Count);
+        Assert.Equal(4, files.Count);
         Assert.Equal(Path.DirectorySeparatorChar + "sub", sub.location);
         Assert.Equal("9", sub.size);
         Assert.Equal(File.GetCreationTime(Path.Combine(server, "sub", "b.txt")).ToString("dd.MM.yyyy HH:mm:ss"), sub.update);
@@ -47,6 +48,7 @@ public class ProjectToolsTests
         var changed = difference.Find(x => x.name == "changed.txt");
         Assert.Equal(ManifestFileState.UPDATE, changed.state);
         Assert.Equal("11", changed.size);
+        Assert.Equal(ManifestFileState.UPDATE, difference.Find(x => x.name == "dated.txt").state);
         Assert.Equal(ManifestFileState.REMOVE, difference.Find(x => x.name == "old.txt").state);
         Assert.DoesNotContain(difference, x => x.name == "a.txt");
 

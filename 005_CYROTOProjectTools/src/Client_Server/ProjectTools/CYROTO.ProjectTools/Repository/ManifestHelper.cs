@@ -116,7 +116,7 @@ namespace WebServerApi.Helpers
                     
                     actualList.ToList().ForEach(x => x.isChecked = true);
 
-                    actualList = actualList.Where(x => x.size != actualMainFile.size && x.update != actualMainFile.update);
+                    actualList = actualList.Where(x => x.size != actualMainFile.size || x.update != actualMainFile.update);
 
                     if (!actualList.Any())
                         continue;
