@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using CYROTO.ViewModels;
 using WebServerApi.Model;
@@ -118,5 +119,31 @@ public class DownloadTests : IDisposable
         Assert.True(await installer.DownloadLauncherInstaller(new SynchronousProgress(reports), "installer"));
         AssertSameFiles(Path.Combine(ServerData, "installer"), "installer");
         Assert.Equal(100, reports.Last(), 3);
+
+        int requests = 0;
+        using var failingServer = new HttpListener();
+        failingServer.Prefixes.Add("http://127.0.0.1:5081/api/");
+        failingServer.Start();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                var context = await failingServer.GetContextAsync();
+                requests++;
+                context.Response.StatusCode = 500;
+                context.Response.Close();
+            }
+        });
+        string appServer = SignInTests.SetSetting("AppServerUrl", "http://127.0.0.1:5081/api/");
+        try
+        {
+            installer = new LauncherInstallerViewModel();
+        }
+        finally
+        {
+            SignInTests.SetSetting("AppServerUrl", appServer);
+        }
+        await Assert.ThrowsAnyAsync<Exception>(() => installer.CheckIfNewInstallerVersionExist());
+        Assert.Equal(1 + int.Parse(System.Configuration.ConfigurationManager.AppSettings["MaxRequestRepetitions"]), requests);
     }
 }

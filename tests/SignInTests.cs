@@ -1,5 +1,8 @@
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using CYROTO.Services;
@@ -10,6 +13,15 @@ using Xunit;
 
 public class SignInTests
 {
+    public static string SetSetting(string key, string value)
+    {
+        var settings = ConfigurationManager.AppSettings;
+        string previous = settings[key];
+        typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
+        settings[key] = value;
+        return previous;
+    }
+
     [Fact]
     public async Task SignInSavesTheTokenAndSignOutDeletesIt()
     {
@@ -33,6 +45,18 @@ public class SignInTests
         var viewModel = new MainWindowViewModel();
         Assert.Equal("invalid_client", (await Assert.ThrowsAsync<HttpRequestException>(() => viewModel.Login("nobody", "secret", false))).Message);
         Assert.Equal("invalid_grant", (await Assert.ThrowsAsync<HttpRequestException>(() => viewModel.Login("player", "wrong", false))).Message);
+
+        typeof(IdentityServerClient).GetField("_discoveryDocument", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        string identityServer = SetSetting("IdentityServerUrl", "http://127.0.0.1:1");
+        try
+        {
+            await Assert.ThrowsAnyAsync<System.Exception>(() => viewModel.Login("player", "secret", false));
+        }
+        finally
+        {
+            SetSetting("IdentityServerUrl", identityServer);
+        }
+        Assert.True(await viewModel.Login("player", "secret", false));
     }
 
     [Fact]

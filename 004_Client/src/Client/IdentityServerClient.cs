@@ -21,8 +21,9 @@ namespace CYROTO.Client
 
         private async Task SetDiscoveryDocument()
         {
-            _discoveryDocument = await _client.GetDiscoveryDocumentAsync(ConfigurationManager.AppSettings["IdentityServerUrl"], new CancellationToken());
-            if (_discoveryDocument.IsError) throw new Exception(_discoveryDocument.Error);
+            var discoveryDocument = await _client.GetDiscoveryDocumentAsync(ConfigurationManager.AppSettings["IdentityServerUrl"], new CancellationToken());
+            if (discoveryDocument.IsError) throw new Exception(discoveryDocument.Error);
+            _discoveryDocument = discoveryDocument;
         }
 
         /// <summary>

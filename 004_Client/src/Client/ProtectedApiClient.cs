@@ -445,7 +445,7 @@ namespace CYROTO.Client
             }
             catch (Exception ex)
             {
-                if (RepeatTheCall(ref repetitions, response)) return await CheckIfNewInstallerVersionExist(clientVersion, repetitions);
+                if (response == null && RepeatTheCall(ref repetitions, response)) return await CheckIfNewInstallerVersionExist(clientVersion, repetitions);
                 throw ex;
 
             }
