@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using FabricGUI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -7,10 +8,10 @@ using Xunit;
 
 public class FabricGUITests
 {
-    static SpriteFont MonoFont()
+    static SpriteFont MonoFont(Texture2D texture = null)
     {
         var characters = Enumerable.Range(32, 95).Select(x => (char)x).ToList();
-        return new SpriteFont(null, characters.Select(x => new Rectangle(0, 0, 10, 10)).ToList(), characters.Select(x => Rectangle.Empty).ToList(),
+        return new SpriteFont(texture, characters.Select(x => new Rectangle(0, 0, 10, 10)).ToList(), characters.Select(x => Rectangle.Empty).ToList(),
             characters, 12, 0, characters.Select(x => new Vector3(0, 10, 0)).ToList(), ' ');
     }
 
@@ -70,6 +71,114 @@ public class FabricGUITests
         Assert.Equal(new[] { "Highlight" }, clicked);
         canvas.mouseCheck(new Rectangle(50, 140, 1, 1), MouseAction.leftClick);
         Assert.Equal(new[] { "Highlight", "Advanced" }, clicked);
+    }
+
+    [Fact]
+    public void HorizontalAndUnsortedCanvasesPlaceControlsByTheirOffsets()
+    {
+        var font = MonoFont();
+        var row = new Canvas("Row", null, 10, 20, 0, 0, 600, 100, SortType.horizontal);
+        row.AddCanvas("Canvas", null, 5, 2, 30, 40, SortType.none);
+        var stack = row.AddStackCanvas("Stack", null, 5, 2, 30, 40, SortType.vertical);
+        row.AddSelectorCanvas("Selector", null, 5, 2, 30, 40, SortType.vertical);
+        row.AddScrollCanvas("Scroll", null, 5, 2, 30, 40, SortType.vertical);
+        row.AddCanvas("Coloured", null, 5, 2, 30, 40, SortType.none, Color.White);
+        row.AddCanvas("Sourced", null, 5, 2, 30, 40, SortType.none, Color.White, Rectangle.Empty);
+        Assert.IsType<StackCanvas>(stack);
+        Assert.Equal(new[] { 15, 50, 85, 120, 155, 190 }, row.elementList.Select(x => x.region.X).ToArray());
+
+        var free = new Canvas("Free", null, 10, 20, 0, 0, 300, 400, SortType.none);
+        free.AddCheckBox("Check", null, null, 5, 2, 20, 20, null);
+        free.AddCheckBox("Labelled", null, null, 5, 2, 100, 20, null, font, Color.White);
+        free.AddCheckBoxAdv("Adv", null, null, 5, 2, 20, 20, null, font, Color.White);
+        free.AddCheckBoxAdv("Plain", null, 5, 2, 20, 20, null, Color.White);
+        free.AddCheckBoxAdv("On", "Off", null, null, 5, 2, 20, 20, null, font, Color.White);
+        free.AddCheckBoxAdv("Basic", null, 5, 2, 20, 20, null, font, Color.White);
+        free.AddTextBoxStatic("static text", font, 5, 2, 100, 30, Color.White, VerticalAlignment.top, 0, 4);
+        free.addSlider("Slider", null, null, 5, 2, 100, 20, 0, 10, null, font);
+        free.addSlider("Initial", null, null, 5, 2, 100, 20, 0, 10, null, font, 5);
+        free.addSlider("Recommended", null, null, 5, 2, 100, 20, 0, 10, null, font, 5, 2);
+        free.AddProgressBar("Progress", null, null, 5, 2, 100, 20, font, 100, Color.White);
+        Assert.Equal(11, free.elementList.Count);
+        Assert.All(free.elementList, x => Assert.Equal(new Point(15, 22), x.region.Location));
+    }
+
+    [Fact]
+    public void HorizontalScrollCanvasScrollsItsElementsSideways()
+    {
+        var scroll = new ScrollCanvas("Scroll", null, 0, 0, 0, 0, 100, 50, SortType.horizontal);
+        scroll.SetSlider(6, 40);
+        Assert.Equal((100, 6, 6), (scroll.sliderWidth, scroll.sliderHeight, scroll.handleHeight));
+        for (int i = 0; i < 3; i++)
+            scroll.scheduleAdd(new BasicButton("Button", null, 0, 0, 0, 0, 60, 20, null));
+        scroll.update(1, Rectangle.Empty, MouseAction.hover);
+        Assert.Equal(new[] { 0, 60, 120 }, scroll.elementList.Select(x => x.posX).ToArray());
+
+        scroll.mouseCheck(new Rectangle(1, 46, 1, 1), MouseAction.leftDrag);
+        scroll.update(1, new Rectangle(100, 46, 1, 1), MouseAction.leftDrag);
+        Assert.Equal(new[] { -80, -20, 40 }, scroll.elementList.Select(x => x.posX).ToArray());
+    }
+
+    [Fact]
+    public void TextBoxGivesNewTextTheLineTimersOfItsFirst()
+    {
+        var textBox = new Canvas("Base", null, 0, 0, 0, 0, 300, 400, SortType.vertical).AddTextBox("aaa bb cccc dd", MonoFont(), 0, 0, 85, 30, Color.White, VerticalAlignment.top, 0, 0, 10, 0.5f);
+        var wrapped = textBox.GetType().GetField("wrapedText", BindingFlags.NonPublic | BindingFlags.Instance);
+        var timers = ((DynamicText)wrapped.GetValue(textBox)).timers.ToArray();
+        textBox.GetType().GetMethod("SetText").Invoke(textBox, new object[] { "aaa bb cccc dd" });
+        Assert.Equal(timers, ((DynamicText)wrapped.GetValue(textBox)).timers);
+    }
+
+    [Fact]
+    public void ControlsDrawTheirLabelsFillDisabledAndFadingLooksInPlace()
+    {
+        using var game = new Game();
+        new GraphicsDeviceManager(game);
+        game.RunOneFrame();
+        Texture2D Plain(Color color, int size)
+        {
+            var texture = new Texture2D(game.GraphicsDevice, size, size);
+            texture.SetData(Enumerable.Repeat(color, size * size).ToArray());
+            return texture;
+        }
+        Assets.white = Assets.progresSheet = Plain(Color.White, 64);
+        var font = MonoFont(Assets.white);
+        var sheet = Plain(Color.Red, 2);
+
+        var elements = new GuiElement[]
+        {
+            new ProgressBar("P", null, 200, 0, 0, 0, 100, 20, font, 100, Color.Lime),
+            new DownloadBar("P", null, 200, 30, 0, 0, 100, 20, font, 100, Color.Lime),
+            new BasicButton("", Assets.white, 0, 30, 0, 0, 20, 20, null, Color.White),
+            new CheckBoxAdv("", Assets.white, Plain(Color.Black, 2), 30, 30, 0, 0, 20, 20, null, null, Color.White) { state = true },
+            new HighlightButton("", sheet, 60, 30, 0, 0, 20, 20, null, Rectangle.Empty, Rectangle.Empty, new Rectangle(0, 0, 1, 1), Color.White, Color.White) { alphaMultiplier = 0.5f, hasIcon = false, hasProgress = false },
+            new CheckBoxR2("", Assets.white, Assets.white, 0, 0, 0, 0, 40, 20, null) { state = true }
+        };
+        elements[2].Disable();
+        elements[5].reposition(90, 30, false);
+        elements[5].update(10, Rectangle.Empty, MouseAction.hover);
+
+        var target = new RenderTarget2D(game.GraphicsDevice, 320, 60);
+        var spriteBatch = new SpriteBatch(game.GraphicsDevice);
+        game.GraphicsDevice.SetRenderTarget(target);
+        game.GraphicsDevice.Clear(Color.Black);
+        spriteBatch.Begin();
+        foreach (var element in elements)
+            element.Draw(spriteBatch);
+        spriteBatch.End();
+        game.GraphicsDevice.SetRenderTarget(null);
+        var pixels = new Color[320 * 60];
+        target.GetData(pixels);
+        Color Pixel(int x, int y) => pixels[y * 320 + x];
+
+        Assert.Equal(Color.Lime, Pixel(214, 8));
+        Assert.Equal(Color.Lime, Pixel(265, 8));
+        Assert.Equal(Color.Lime, Pixel(214, 38));
+        Assert.Equal(Color.Lime, Pixel(265, 38));
+        Assert.Equal(167, Pixel(10, 40).R);
+        Assert.True(Pixel(40, 40).R < 196);
+        Assert.True(Pixel(70, 40).R > 100);
+        Assert.Equal(new Color(167, 216, 220), Pixel(95, 40));
     }
 
     [Fact]

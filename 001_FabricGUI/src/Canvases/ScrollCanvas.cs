@@ -44,6 +44,8 @@ namespace FabricGUI
         bool addScheduled;
         bool deleteScheduled;
 
+        int scrollLength => sortType == SortType.horizontal ? region.Width : region.Height;
+
         public ScrollCanvas(string name, Texture2D textureBase, int posX, int posY, int offsetX, int offsetY, int width, 
             int height, SortType sortType) : base(name, textureBase, posX, posY, offsetX, offsetY, width, height, sortType)
         {
@@ -99,12 +101,12 @@ namespace FabricGUI
             switch (sortType)
             {
                 case SortType.horizontal:
-                    sliderWidth = region.Width;
+                    this.sliderWidth = region.Width;
                     sliderHeight = sliderWidth;
 
                     handleWidth = 40;
                     handleHeight = sliderHeight;
-                    sliderRegion = new Rectangle(region.X, region.Y + region.Height - sliderWidth, sliderWidth, sliderHeight);
+                    sliderRegion = new Rectangle(region.X, region.Y + region.Height - sliderWidth, this.sliderWidth, sliderHeight);
                     break;
                 case SortType.vertical:
                     sliderWidth = sliderWidth;
@@ -250,13 +252,19 @@ namespace FabricGUI
                             if (element.isVisible)
                                 headPosition += element.height + element.offsetY;
                             break;
+
+                        case SortType.horizontal:
+                            element.reposition(posX + element.offsetX + headPosition - (int)sliderValue, posY + element.offsetY, false);
+                            if (element.isVisible)
+                                headPosition += element.width + element.offsetX;
+                            break;
                     }
 
                     //assign max slider value
-                    if (headPosition < region.Height)
+                    if (headPosition < scrollLength)
                         maxValue = 0;
                     else
-                        maxValue = headPosition - region.Height;
+                        maxValue = headPosition - scrollLength;
                 }
 
 
@@ -305,7 +313,7 @@ namespace FabricGUI
             elapsedRegion = 0;
             animateRegion = true;
 
-            maxValue = headPosition - region.Height;
+            maxValue = headPosition - scrollLength;
             sliderValue = maxValue * sliderPercentage;
         }
 
@@ -341,7 +349,7 @@ namespace FabricGUI
             elapsedRegion = 0;
             animateRegion = true;
 
-            maxValue = headPosition - region.Height;
+            maxValue = headPosition - scrollLength;
             sliderValue = Math.Max(maxValue, 0);
         }
 

@@ -180,8 +180,8 @@ namespace FabricGUI
 
                 string percentText = currentValue.ToString() + "%";
                 Vector2 percentStrSize = font.MeasureString(percentText);
-                spriteBatch.DrawString(font, name, new Vector2(10, (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
-                spriteBatch.DrawString(font, percentText, new Vector2((int)(region.Width - percentStrSize.X - 10), (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
+                spriteBatch.DrawString(font, name, new Vector2(region.X + 10, (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
+                spriteBatch.DrawString(font, percentText, new Vector2((int)(region.X + region.Width - percentStrSize.X - 10), (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
             }
         }
 
@@ -369,8 +369,8 @@ namespace FabricGUI
 
                 string percentText = Math.Round(currentValue, 1).ToString() + "%";
                 Vector2 percentStrSize = font.MeasureString(percentText);
-                spriteBatch.DrawString(font, name, new Vector2(10, (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
-                spriteBatch.DrawString(font, percentText, new Vector2((int)(region.Width - percentStrSize.X - 10), (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
+                spriteBatch.DrawString(font, name, new Vector2(region.X + 10, (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
+                spriteBatch.DrawString(font, percentText, new Vector2((int)(region.X + region.Width - percentStrSize.X - 10), (int)((region.Y + (region.Height / 2) - (percentStrSize.Y / 2f)) + textOffset)), baseColor);
             }
         }
 

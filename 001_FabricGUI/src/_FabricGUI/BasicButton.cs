@@ -280,7 +280,7 @@ namespace FabricGUI
                     }
                     else
                     {
-                        spriteBatch.Draw(textureBase, region, baseColor);
+                        spriteBatch.Draw(textureBase, region, tempBaseColor);
                     }
                 }
                 if (enabled)
@@ -299,7 +299,7 @@ namespace FabricGUI
                     }
                     else
                     {
-                        spriteBatch.DrawString(font, name, new Vector2((float)Math.Round(region.X + ((region.Width / 2) - (textSize.X / 2))), (float)Math.Round(region.Y + ((region.Height / 2) - (textSize.Y / 2)))), fontColor);
+                        spriteBatch.DrawString(font, name, new Vector2((float)Math.Round(region.X + ((region.Width / 2) - (textSize.X / 2))), (float)Math.Round(region.Y + ((region.Height / 2) - (textSize.Y / 2)))), tempBaseColor);
 
                     }
                 }

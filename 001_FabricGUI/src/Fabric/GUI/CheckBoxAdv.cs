@@ -9,6 +9,7 @@ namespace FabricGUI
     {
         public delegate void ClickEvent(GuiElement sender);
         public ClickEvent clickEvent;
+        Texture2D textureFill;
         Color baseColor;
         Color fontColor;
         Color fillColor;
@@ -32,6 +33,7 @@ namespace FabricGUI
             this.name = name;
             this.name2 = name;
             this.textureBase = textureBase;
+            this.textureFill = textureFill;
             this.width = width;
             this.height = height;
             this.fill = true;
@@ -68,6 +70,7 @@ namespace FabricGUI
             this.name = name;
             this.name2 = name;
             this.textureBase = textureBase;
+            this.textureFill = textureBase;
             this.width = width;
             this.height = height;
             this.fill = true;
@@ -124,6 +127,7 @@ namespace FabricGUI
             this.name = name;
             this.name2 = nameB;
             this.textureBase = textureBase;
+            this.textureFill = textureFill;
             this.width = width;
             this.height = height;
             this.offsetX = offsetX;
@@ -241,7 +245,7 @@ namespace FabricGUI
                     c = fillColor;
                     c.A = (byte)(c.A * alphaMultiplier);
                     if (state && fill)
-                        spriteBatch.Draw(textureBase, region, c);
+                        spriteBatch.Draw(textureFill, region, c);
                 }
                 else
                 {
@@ -266,7 +270,7 @@ namespace FabricGUI
 
                     }
                     if (state && fill)
-                        spriteBatch.Draw(textureBase, region, fillColor);
+                        spriteBatch.Draw(textureFill, region, fillColor);
                 }
 
 

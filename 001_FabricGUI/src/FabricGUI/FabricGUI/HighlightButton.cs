@@ -164,23 +164,20 @@ namespace FabricGUI
 				{
 					Color color = baseColor;
 					color.A = (byte)(color.A * alphaMultiplier);
-					spriteBatch.Draw(textureBase, region, color);
+					spriteBatch.Draw(textureBase, region, underlaySource, color);
 				}
 
-				else
-				{
-					spriteBatch.Draw(textureBase, region, underlaySource, Color.White * alphaMultiplier);
-                    spriteBatch.Draw(textureBase, region, underlaySource, moColor * alphaMultiplier);
+				spriteBatch.Draw(textureBase, region, underlaySource, Color.White * alphaMultiplier);
+                spriteBatch.Draw(textureBase, region, underlaySource, moColor * alphaMultiplier);
 
-					if(hasIcon)
-						spriteBatch.Draw(textureBase, region, iconSource, Color.White * alphaMultiplier);
+				if(hasIcon)
+					spriteBatch.Draw(textureBase, region, iconSource, Color.White * alphaMultiplier);
 
-					if(hasProgress)
-						spriteBatch.Draw(textureBase, progressRegion, blankSource, progressColor * alphaMultiplier);
+				if(hasProgress)
+					spriteBatch.Draw(textureBase, progressRegion, blankSource, progressColor * alphaMultiplier);
 
-					if (highligted)
-						spriteBatch.Draw(textureBase, region, highlightSource, highlightColor * alphaMultiplier);
-				}
+				if (highligted)
+					spriteBatch.Draw(textureBase, region, highlightSource, highlightColor * alphaMultiplier);
 
 			}
 

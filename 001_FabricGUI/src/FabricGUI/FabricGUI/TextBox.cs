@@ -82,7 +82,7 @@ namespace FabricGUI
 
         public void SetText(string input)
         {
-            this.wrapedText = ToolBox.WrapDynamicText(font, input, region.Width, innerBorder, lineDuration);
+            this.wrapedText = ToolBox.WrapDynamicText(font, input, region.Width, innerBorder, 1 / lineDuration);
             this.animationPhase = 0;
         }
         public override void reposition(

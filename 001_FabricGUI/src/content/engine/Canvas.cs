@@ -406,6 +406,11 @@ namespace FabricGUI
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
+                    break;
             }
             elementList.Add(new CheckBoxAdv(name, baseTexture, fillTexture, xPos, yPos, offsetX, offsetY, bwidth, bheight, method, font, fontColor));
             return elementList.Last();
@@ -427,6 +432,11 @@ namespace FabricGUI
                     xPos = posX + offsetX + headPosition;
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
+                    break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
                     break;
             }
             elementList.Add(new CheckBoxAdv(name, baseTexture, xPos, yPos, offsetX, offsetY, bwidth, bheight, method, color));
@@ -450,6 +460,11 @@ namespace FabricGUI
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
+                    break;
             }
             elementList.Add(new CheckBoxAdv(name, name2, baseTexture, fillTexture, xPos, yPos, offsetX, offsetY, bwidth, bheight, method, font, fontColor));
             return elementList.Last();
@@ -472,6 +487,11 @@ namespace FabricGUI
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
+                    break;
             }
             elementList.Add(new CheckBoxAdv(name, baseTexture, xPos, yPos, offsetX, offsetY, bwidth, bheight, method, font, fontColor));
             return elementList.Last();
@@ -490,6 +510,10 @@ namespace FabricGUI
                     elementList.Add(new CheckBoxR2(name, baseTexture, fillTexture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, method));
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    elementList.Add(new CheckBoxR2(name, baseTexture, fillTexture, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, method));
+                    break;
             }
             return elementList.Last();
         }
@@ -506,6 +530,10 @@ namespace FabricGUI
                 case SortType.horizontal:
                     elementList.Add(new CheckBoxR2(name, baseTexture, fillTexture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, method, font, fontColor));
                     headPosition += (bwidth + offsetX);
+                    break;
+
+                case SortType.none:
+                    elementList.Add(new CheckBoxR2(name, baseTexture, fillTexture, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, method, font, fontColor));
                     break;
             }
             return elementList.Last();
@@ -650,6 +678,10 @@ namespace FabricGUI
                     elementList.Add(new TextBoxStatic(name, font, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, color, verticalAlignment, verticalOffset, innerBorder));
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    elementList.Add(new TextBoxStatic(name, font, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, color, verticalAlignment, verticalOffset, innerBorder));
+                    break;
             }
             return elementList.Last();
         }
@@ -667,6 +699,10 @@ namespace FabricGUI
                     elementList.Add(new Slider(name, textureBase, textureSlider, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, minValue, maxValue, method, font));
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    elementList.Add(new Slider(name, textureBase, textureSlider, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, minValue, maxValue, method, font));
+                    break;
             }
         }
 
@@ -682,6 +718,10 @@ namespace FabricGUI
                 case SortType.horizontal:
                     elementList.Add(new ProgressBar(name, textureBase, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, font, max, color));
                     headPosition += (bwidth + offsetX);
+                    break;
+
+                case SortType.none:
+                    elementList.Add(new ProgressBar(name, textureBase, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, font, max, color));
                     break;
             }
             return elementList.Last();
@@ -704,6 +744,11 @@ namespace FabricGUI
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
+                    break;
             }
             elementList.Add(new Slider(name, textureBase, textureSlider, xPos, yPos, offsetX, offsetY, bwidth, bheight, minValue, maxValue, method, font, initialValue));
         }
@@ -725,6 +770,11 @@ namespace FabricGUI
                     yPos = posY + offsetY;
                     headPosition += (bwidth + offsetX);
                     break;
+
+                case SortType.none:
+                    xPos = posX + offsetX;
+                    yPos = posY + offsetY;
+                    break;
             }
             elementList.Add(new Slider(name, textureBase, textureSlider, xPos, yPos, offsetX, offsetY, bwidth, bheight, minValue, maxValue, method, font, initialValue, recommendedMinValue));
         }
@@ -740,7 +790,7 @@ namespace FabricGUI
 
                 case SortType.horizontal:
                     elementList.Add(new Canvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
-                    headPosition += (bwidth + offsetY);
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
@@ -760,12 +810,12 @@ namespace FabricGUI
                     break;
 
                 case SortType.horizontal:
-                    elementList.Add(new Canvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
-                    headPosition += (bwidth + offsetY);
+                    elementList.Add(new StackCanvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
-                    elementList.Add(new Canvas(name, texture, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
+                    elementList.Add(new StackCanvas(name, texture, posX + offsetX, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
                     break;
             }
             return elementList.Last();
@@ -782,7 +832,7 @@ namespace FabricGUI
 
                 case SortType.horizontal:
                     elementList.Add(new SelectorCanvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
-                    headPosition += (bwidth + offsetY);
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
@@ -803,7 +853,7 @@ namespace FabricGUI
 
                 case SortType.horizontal:
                     elementList.Add(new ScrollCanvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort));
-                    headPosition += (bwidth + offsetY);
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
@@ -824,7 +874,7 @@ namespace FabricGUI
 
                 case SortType.horizontal:
                     elementList.Add(new Canvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort, baseColor));
-                    headPosition += (bwidth + offsetY);
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
@@ -845,7 +895,7 @@ namespace FabricGUI
 
                 case SortType.horizontal:
                     elementList.Add(new Canvas(name, texture, posX + offsetX + headPosition, posY + offsetY, offsetX, offsetY, bwidth, bheight, sort, baseColor, sourcerRectangle));
-                    headPosition += (bwidth + offsetY);
+                    headPosition += (bwidth + offsetX);
                     break;
 
                 case SortType.none:
