@@ -108,6 +108,9 @@ namespace CYROTO.ViewModels.Helper
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, fileBytes);
 
+                DateTime dateOfCreate = DateTime.ParseExact(actualManifest.update, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                File.SetCreationTime(path, dateOfCreate);
+
                 return true;
             }
             catch (Exception ex)
