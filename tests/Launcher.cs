@@ -10,7 +10,7 @@ using System.Threading;
 public sealed class Launcher : IDisposable
 {
     public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
-    public static readonly string LogFile = Path.Combine(Root, "003_ReasonLauncherCommon/bin/Debug/net10.0/logs/ReasonLauncher.log");
+    public static readonly string LogFile = Path.Combine(Root, "ReasonLauncher/bin/Debug/net10.0/logs/ReasonLauncher.log");
     public readonly string Folder;
     public readonly string Home;
     public readonly Process Process;
@@ -21,7 +21,7 @@ public sealed class Launcher : IDisposable
     {
         Folder = folder ?? Directory.CreateTempSubdirectory().FullName;
         Home = home ?? Directory.CreateTempSubdirectory().FullName;
-        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "003_ReasonLauncherCommon/bin/Debug/net10.0/ReasonLauncher.dll"))
+        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "ReasonLauncher/bin/Debug/net10.0/ReasonLauncher.dll"))
         {
             WorkingDirectory = Folder,
             RedirectStandardOutput = true
