@@ -141,7 +141,7 @@ public class FabricGUITests
             texture.SetData(Enumerable.Repeat(color, size * size).ToArray());
             return texture;
         }
-        Assets.white = Assets.progresSheet = Plain(Color.White, 64);
+        Assets.white = Assets.progressSheet = Plain(Color.White, 64);
         var font = MonoFont(Assets.white);
         var sheet = Plain(Color.Red, 2);
 

@@ -15,7 +15,7 @@ namespace FabricGUI
         public static Texture2D buttonCheck;
         public static Texture2D buttonGeneral;
         public static Texture2D buttonBasic;
-        public static Texture2D progresSheet;
+        public static Texture2D progressSheet;
         public static Texture2D demo_ic;
         public static Texture2D zf_ic;
         public static Texture2D buttonMinimalize;
@@ -25,7 +25,7 @@ namespace FabricGUI
         public static SpriteFont FF14;
         public static SpriteFont FF16;
         public static SpriteFont FF14reg;
-        public static SpriteFont japaki14;
+        public static SpriteFont jaapokki14;
 
         public static void LoadAssets(ContentManager content)
         {
@@ -39,12 +39,12 @@ namespace FabricGUI
             FF12 = content.Load<SpriteFont>("Forgotten12");
             FF14 = content.Load<SpriteFont>("Forgotten14");
             FF16 = content.Load<SpriteFont>("Forgotten16");
-            japaki14 = content.Load<SpriteFont>("Jaapokki14");
+            jaapokki14 = content.Load<SpriteFont>("Jaapokki14");
             buttonMinimalize = content.Load<Texture2D>("button_minimalize");
             buttonClose = content.Load<Texture2D>("button_close");
 
             backgroundPopUp = content.Load<Texture2D>("popup_background");
-            progresSheet = content.Load<Texture2D>("progressBar");
+            progressSheet = content.Load<Texture2D>("progressBar");
             demo_ic = content.Load<Texture2D>("Demo_ic");
             zf_ic = content.Load<Texture2D>("ZF_ic");
         }

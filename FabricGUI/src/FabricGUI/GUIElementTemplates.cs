@@ -176,7 +176,7 @@ namespace FabricGUI
 
                 Rectangle srcFillRegion = new Rectangle(54 - texWiscStart, 0, texWiscStart, 36);
                 Rectangle dstFillRegion = new Rectangle((fillUnderlayRegion.X + currentVisualLength - texWiscStart) + offset, region.Y, texWiscStart, region.Height);
-                spriteBatch.Draw(Assets.progresSheet, dstFillRegion, srcFillRegion, baseColor);
+                spriteBatch.Draw(Assets.progressSheet, dstFillRegion, srcFillRegion, baseColor);
 
                 string percentText = currentValue.ToString() + "%";
                 Vector2 percentStrSize = font.MeasureString(percentText);
@@ -365,7 +365,7 @@ namespace FabricGUI
 
                 Rectangle srcFillRegion = new Rectangle(54 - texWiscStart, 0, texWiscStart, 36);
                 Rectangle dstFillRegion = new Rectangle((fillUnderlayRegion.X + currentVisualLength - texWiscStart) + offset, region.Y, texWiscStart, region.Height);
-                spriteBatch.Draw(Assets.progresSheet, dstFillRegion, srcFillRegion, baseColor);
+                spriteBatch.Draw(Assets.progressSheet, dstFillRegion, srcFillRegion, baseColor);
 
                 string percentText = Math.Round(currentValue, 1).ToString() + "%";
                 Vector2 percentStrSize = font.MeasureString(percentText);
@@ -679,11 +679,11 @@ namespace FabricGUI
                 baseColor.A = (byte)MathHelper.Clamp(baseColor.A - elapsed * 400, lowAlpha, highAlpha);
 
             if(mouseOver && isPreviewing)
-                phase += (float)elapsed * 2;
+                phase += elapsed * 2;
             else
-                phase -= (float)elapsed * 1.2f;
+                phase -= elapsed * 1.2f;
 
-            phase = (float)MathHelper.Clamp(phase, 0, 1);
+            phase = MathHelper.Clamp(phase, 0, 1);
 
             previewColor = Color.Lerp(previewBaseColor, Color.White, phase);
             

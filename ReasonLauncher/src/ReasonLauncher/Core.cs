@@ -46,8 +46,8 @@ namespace ReasonLauncher
 
         SteamView[] steamview;
 
-        private IDownloadViewModel downloadVMinterface;
-        private IMainWindowViewModel mainVMinterface;
+        private IDownloadViewModel downloadViewModel;
+        private IMainWindowViewModel mainWindowViewModel;
 
         private InputField loginField;
         private InputField passwordField;
@@ -68,7 +68,7 @@ namespace ReasonLauncher
 
         private GuiElement remember_check;
 
-        private bool scheduleLunchVisible;
+        private bool scheduleLaunchVisible;
         private bool scheduleDownloadVisible;
         GuiElement patchCanvas;
 
@@ -91,8 +91,8 @@ namespace ReasonLauncher
         {
             Window.TextInput += Window_TextInput;
 
-            downloadVMinterface = new DownloadViewModel();
-            mainVMinterface = new MainWindowViewModel();
+            downloadViewModel = new DownloadViewModel();
+            mainWindowViewModel = new MainWindowViewModel();
 
             downloadProgress = DownloadProgress.ready;
             InitializeOther();
@@ -106,7 +106,7 @@ namespace ReasonLauncher
         {
             try
             {
-                await mainVMinterface.InitializeApp();
+                await mainWindowViewModel.InitializeApp();
                 schedulePatchLoad = true;
             } catch
             {
@@ -152,18 +152,16 @@ namespace ReasonLauncher
             bool result = false;
             try
             {                
-                result = await Task.Run(() =>  mainVMinterface.Login( loginField.inputFieldValue,  passwordField.inputFieldValue,false) );
+                result = await Task.Run(() =>  mainWindowViewModel.Login( loginField.inputFieldValue,  passwordField.inputFieldValue,false) );
             }
             catch (Exception ex)
             {
-                string invalidClient = ex.Message;
-
-                switch (invalidClient)
+                switch (ex.Message)
                 {
-                    case string x when x == "invalid_client":
+                    case "invalid_client":
                         PulseMessage("Invalid username");
                         break;
-                    case string x when x == "invalid_grant":
+                    case "invalid_grant":
                         PulseMessage("Invalid password");
                         break;
                     default:
@@ -178,11 +176,11 @@ namespace ReasonLauncher
             {
                 if (remember_check.state)
                 {
-                    await mainVMinterface.SaveLoginPasswordCredentials(loginField.inputFieldValue, passwordField.inputFieldValue);
+                    await mainWindowViewModel.SaveLoginPasswordCredentials(loginField.inputFieldValue, passwordField.inputFieldValue);
                 }
                 else
                 {
-                    await mainVMinterface.RemoveLoginPasswordCredentials();
+                    await mainWindowViewModel.RemoveLoginPasswordCredentials();
                 }
 
                 SwitchToLogged();
@@ -221,7 +219,7 @@ namespace ReasonLauncher
 
         public async void GetRememberMe()
         {
-            (string rememberLogin, string rememberPassword) = await mainVMinterface.GetLoginPasswordCredentials();
+            (string rememberLogin, string rememberPassword) = await mainWindowViewModel.GetLoginPasswordCredentials();
 
             if (rememberLogin != null && rememberPassword != null)
             {
@@ -242,12 +240,12 @@ namespace ReasonLauncher
 
             try
             {
-                result = await downloadVMinterface.CheckIfDemoIsInstalled();
+                result = await downloadViewModel.CheckIfDemoIsInstalled();
                 refreshMenu = true;
 
                 if (result)
                 {
-                    scheduleLunchVisible = true;
+                    scheduleLaunchVisible = true;
                 }
                 else
                 {
@@ -267,12 +265,12 @@ namespace ReasonLauncher
 
             try
             {
-                result = await downloadVMinterface.CheckIfGameIsInstalled();
+                result = await downloadViewModel.CheckIfGameIsInstalled();
                 refreshMenu = true;
 
                 if (result)
                 {
-                    scheduleLunchVisible = true;
+                    scheduleLaunchVisible = true;
                 }
                 else
                 {
@@ -320,9 +318,9 @@ namespace ReasonLauncher
         private void CreateGui()
         {
             Color btTransparent = new Color(0, 0, 0, 0);
-            Color defaultWTFcolor = new Color(197, 250, 255, 255);
-            Color highlightWTFcolor = new Color(197, 250, 255, 170);
-            Color lowlightWTFcolor = new Color(197, 250, 255, 120);
+            Color defaultColor = new Color(197, 250, 255, 255);
+            Color highlightColor = new Color(197, 250, 255, 170);
+            Color lowlightColor = new Color(197, 250, 255, 120);
 
             int windowWidth = GraphicsDevice.Viewport.Width;
             int windowHeight = GraphicsDevice.Viewport.Height;
@@ -341,38 +339,38 @@ namespace ReasonLauncher
 
             downloadCanvas = middleCanvas.AddCanvas("Ready canvas", Assets.white,
                 (middleWidth / 2) - (launchButtonWidth / 2), 18, launchButtonWidth, 107, SortType.horizontalcenter, new Color(0, 0, 0, 20));
-            BasicButton checkForUpdate = downloadButton = (BasicButton)downloadCanvas.AddButton("Download", Assets.buttonLaunch, 0, 0, launchButtonWidth, 47, Action_Download, null, Assets.FF16, defaultWTFcolor);
-            downloadCanvas.AddButton("Visit Store", Assets.buttonCheck, 0, -4, launchButtonWidth, 37, Action_VisitStore, null, Assets.FF12, highlightWTFcolor, 4);
-            downloadCanvas.AddButton("Visit Steam", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, Action_VisitSteam, Assets.FF12, highlightWTFcolor);
+            BasicButton button = downloadButton = (BasicButton)downloadCanvas.AddButton("Download", Assets.buttonLaunch, 0, 0, launchButtonWidth, 47, Action_Download, null, Assets.FF16, defaultColor);
+            downloadCanvas.AddButton("Visit Store", Assets.buttonCheck, 0, -4, launchButtonWidth, 37, Action_VisitStore, null, Assets.FF12, highlightColor, 4);
+            downloadCanvas.AddButton("Visit Steam", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, Action_VisitSteam, Assets.FF12, highlightColor);
 
 
             launchCanvas = middleCanvas.AddCanvas("Ready canvas", Assets.white,
             (middleWidth / 2) - (launchButtonWidth / 2), 18, launchButtonWidth, 142, SortType.horizontalcenter, new Color(0, 0, 0, 20));
-            checkForUpdate = (BasicButton)launchCanvas.AddButton("Launch", Assets.buttonLaunch, 0, 0, launchButtonWidth, 47, Action_Launch, null, Assets.FF16, defaultWTFcolor);
-            launchCanvas.AddButton("Check Update", Assets.buttonCheck, 0, -4, launchButtonWidth, 37, Action_CheckUpdate, null, Assets.FF12, highlightWTFcolor, 4);
-            launchCanvas.AddButton("Open Folder", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, OpenFolder, Assets.FF12, highlightWTFcolor);
-            launchCanvas.AddButton("Extras", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, Placeholder, Assets.FF12, highlightWTFcolor);
+            button = (BasicButton)launchCanvas.AddButton("Launch", Assets.buttonLaunch, 0, 0, launchButtonWidth, 47, Action_Launch, null, Assets.FF16, defaultColor);
+            launchCanvas.AddButton("Check Update", Assets.buttonCheck, 0, -4, launchButtonWidth, 37, Action_CheckUpdate, null, Assets.FF12, highlightColor, 4);
+            launchCanvas.AddButton("Open Folder", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, OpenFolder, Assets.FF12, highlightColor);
+            launchCanvas.AddButton("Extras", Assets.buttonGeneral, 0, 0, launchButtonWidth, 31, Placeholder, Assets.FF12, highlightColor);
             launchCanvas.setVisibilityFadeSelf(false);
 
             patchCanvas = middleCanvas.AddCanvas("Patch canvas", Assets.white,
             (middleWidth / 2) - (launchButtonWidth / 2), 170, launchButtonWidth, 37, SortType.horizontalcenter, new Color(0, 0, 0, 20));
-            checkForUpdate = (BasicButton)patchCanvas.AddButton("Patch", Assets.buttonGeneral, 0, 0, launchButtonWidth, 37, Action_Download, null, Assets.FF14, new Color(1f, 0.796f, 0.18f, 1f), 4);
+            button = (BasicButton)patchCanvas.AddButton("Patch", Assets.buttonGeneral, 0, 0, launchButtonWidth, 37, Action_Download, null, Assets.FF14, new Color(1f, 0.796f, 0.18f, 1f), 4);
             patchCanvas.setVisibilityFadeSelf(false);
 
             GuiElement previewCanvas = baseCanvas.AddCanvas("Preview Canvas", Assets.white, 0, 0, windowWidth - middleWidth - selectorWidth, windowHeight, SortType.none, btTransparent);
             GuiElement controlPanel = previewCanvas.AddCanvas("Control panel", Assets.white, 418, 4, 124, 28, SortType.free, btTransparent);
-            userButton = (BasicButton)controlPanel.AddButton("User", Assets.white, 0, 0, 60, 28, Action_Open, null, Assets.FF12, highlightWTFcolor);
+            userButton = (BasicButton)controlPanel.AddButton("User", Assets.white, 0, 0, 60, 28, Action_Open, null, Assets.FF12, highlightColor);
             userButton.baseColor = new Color(197, 250, 255, 20);
             userButton.lowAlpha = 20;
             userButton.highAlpha = 40;
-            checkForUpdate = (BasicButton)controlPanel.AddButton("Minimalize", Assets.buttonMinimalize, 4, 0, 28, 28, Action_Minimalize);
-            checkForUpdate.baseColor = Color.White;
-            checkForUpdate.lowAlpha = 200;
-            checkForUpdate.highAlpha = 255;
-            checkForUpdate = (BasicButton)controlPanel.AddButton("Close", Assets.buttonClose, 4, 0, 28, 28, Action_Close);
-            checkForUpdate.baseColor = Color.White;
-            checkForUpdate.lowAlpha = 200;
-            checkForUpdate.highAlpha = 255;
+            button = (BasicButton)controlPanel.AddButton("Minimalize", Assets.buttonMinimalize, 4, 0, 28, 28, Action_Minimalize);
+            button.baseColor = Color.White;
+            button.lowAlpha = 200;
+            button.highAlpha = 255;
+            button = (BasicButton)controlPanel.AddButton("Close", Assets.buttonClose, 4, 0, 28, 28, Action_Close);
+            button.baseColor = Color.White;
+            button.lowAlpha = 200;
+            button.highAlpha = 255;
 
 
           
@@ -380,15 +378,15 @@ namespace ReasonLauncher
 
             steamview = new SteamView[3];
 
-            steamview[0] = (SteamView)steamCanvas.AddSteamView("Patch test 01", Assets.white, Assets.white, 33, 44, 480, 120, Assets.FF16, highlightWTFcolor);
-            steamview[1] = (SteamView)steamCanvas.AddSteamView("Patch test 02", Assets.white, Assets.white, 33, 26, 480, 120, Assets.FF16, highlightWTFcolor);
-            steamview[2] = (SteamView)steamCanvas.AddSteamView("Patch test 03", Assets.white,Assets.white, 33, 26, 480, 120, Assets.FF16, highlightWTFcolor);
+            steamview[0] = (SteamView)steamCanvas.AddSteamView("Patch test 01", Assets.white, Assets.white, 33, 44, 480, 120, Assets.FF16, highlightColor);
+            steamview[1] = (SteamView)steamCanvas.AddSteamView("Patch test 02", Assets.white, Assets.white, 33, 26, 480, 120, Assets.FF16, highlightColor);
+            steamview[2] = (SteamView)steamCanvas.AddSteamView("Patch test 03", Assets.white,Assets.white, 33, 26, 480, 120, Assets.FF16, highlightColor);
 
             inputFieldList = new List<InputField>();
 
-            int progressWidth = 32;
-            progressCanvas = new Canvas("Progress Base", Assets.white, 0, windowHeight - progressWidth, 0, 0, windowWidth, progressWidth, SortType.free,btTransparent);
-            progressBar = (ProgressBar)progressCanvas.AddProgressBar("Downloading...",Assets.white,Assets.white, 0, 0,windowWidth,progressWidth,Assets.FF14,100,new Color(197, 250, 255, 255));
+            int progressHeight = 32;
+            progressCanvas = new Canvas("Progress Base", Assets.white, 0, windowHeight - progressHeight, 0, 0, windowWidth, progressHeight, SortType.free,btTransparent);
+            progressBar = (ProgressBar)progressCanvas.AddProgressBar("Downloading...",Assets.white,Assets.white, 0, 0,windowWidth,progressHeight,Assets.FF14,100,defaultColor);
             progressBar.currentValue = 0;
 
             messageCanvas = new Canvas("Message Base", Assets.white, windowWidth / 2 - 300, 80, 0, 0, 600, 28, SortType.free,new Color(24,31,31,245));
@@ -400,35 +398,35 @@ namespace ReasonLauncher
             progressBar.isVisible = false;
 
             popUpCanvas = new Canvas("Base popup", Assets.backgroundPopUp, windowWidth / 2 - 151, windowHeight / 2 - 127, 0, 0, 302, 234, SortType.horizontalcenter, Color.White);
-            popUpCanvas.AddLabel("Login:", Assets.FF12, 12, 4, 302, 20, highlightWTFcolor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
-            loginField = (InputField)popUpCanvas.AddInputField("Enter login", Assets.white, 12, 0, 278, 32, null, Assets.japaki14, defaultWTFcolor, TextInputType.AlphaNumeric);
+            popUpCanvas.AddLabel("Login:", Assets.FF12, 12, 4, 302, 20, highlightColor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
+            loginField = (InputField)popUpCanvas.AddInputField("Enter login", Assets.white, 12, 0, 278, 32, null, Assets.jaapokki14, defaultColor, TextInputType.AlphaNumeric);
             inputFieldList.Add(loginField);
 
-            popUpCanvas.AddLabel("Password:", Assets.FF12, 12, 0, 302, 20, highlightWTFcolor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
-            passwordField = (InputField)popUpCanvas.AddInputField("Enter password", Assets.white, 12, 0, 278, 32, null, Assets.japaki14, defaultWTFcolor, TextInputType.AlphaNumeric);
+            popUpCanvas.AddLabel("Password:", Assets.FF12, 12, 0, 302, 20, highlightColor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
+            passwordField = (InputField)popUpCanvas.AddInputField("Enter password", Assets.white, 12, 0, 278, 32, null, Assets.jaapokki14, defaultColor, TextInputType.AlphaNumeric);
             inputFieldList.Add(passwordField);
             passwordField.isHidden = true;
 
             GuiElement remember_wrap = popUpCanvas.AddCanvas("Remember wrap", Assets.white, 12, 4, 278, 22, SortType.free); ;
-            remember_wrap.AddLabel("Remember me", Assets.FF12, 0, 2, 240, 20, lowlightWTFcolor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
+            remember_wrap.AddLabel("Remember me", Assets.FF12, 0, 2, 240, 20, lowlightColor, VerticalAlignment.Center, 0, HorizontalAlignment.Left, 0);
             remember_check = remember_wrap.AddCheckBox("", Assets.white, Assets.white, 16, 0, 22, 22, null);
 
             GuiElement loginWrap = popUpCanvas.AddCanvas("Login wrap", Assets.white, 12, 4, 278, 30, SortType.free,btTransparent);
-            checkForUpdate = (BasicButton)loginWrap.AddButton("Log in", Assets.buttonBasic, 0, 0, 116, 30, Action_Login, null, Assets.FF14, new Color(1f, 0.796f, 0.18f, 1f));
-            checkForUpdate.lowAlpha = 200;
-            checkForUpdate.highAlpha = 255;
-            checkForUpdate = (BasicButton)loginWrap.AddButton("Create account", Assets.buttonBasic, 3, 0, 160, 30, Action_CreateAccount, null, Assets.FF14, highlightWTFcolor);
-            checkForUpdate.lowAlpha = 200;
-            checkForUpdate.highAlpha = 255;
+            button = (BasicButton)loginWrap.AddButton("Log in", Assets.buttonBasic, 0, 0, 116, 30, Action_Login, null, Assets.FF14, new Color(1f, 0.796f, 0.18f, 1f));
+            button.lowAlpha = 200;
+            button.highAlpha = 255;
+            button = (BasicButton)loginWrap.AddButton("Create account", Assets.buttonBasic, 3, 0, 160, 30, Action_CreateAccount, null, Assets.FF14, highlightColor);
+            button.lowAlpha = 200;
+            button.highAlpha = 255;
 
-            checkForUpdate = (BasicButton)popUpCanvas.AddButton("Forgotten Password", Assets.white, 12, 3, 278, 20, Action_ForgottenPassword, null, Assets.FF12, lowlightWTFcolor);
-            checkForUpdate.baseColor = new Color(197, 250, 255, 20);
-            checkForUpdate.lowAlpha = 20;
-            checkForUpdate.highAlpha = 40;
-            checkForUpdate = (BasicButton)popUpCanvas.AddButton("Continue offline", Assets.white, 12, 3, 278, 30, Action_Offline, null, Assets.FF14, lowlightWTFcolor);
-            checkForUpdate.baseColor = new Color(197, 250, 255, 20);
-            checkForUpdate.lowAlpha = 20;
-            checkForUpdate.highAlpha = 40;
+            button = (BasicButton)popUpCanvas.AddButton("Forgotten Password", Assets.white, 12, 3, 278, 20, Action_ForgottenPassword, null, Assets.FF12, lowlightColor);
+            button.baseColor = new Color(197, 250, 255, 20);
+            button.lowAlpha = 20;
+            button.highAlpha = 40;
+            button = (BasicButton)popUpCanvas.AddButton("Continue offline", Assets.white, 12, 3, 278, 30, Action_Offline, null, Assets.FF14, lowlightColor);
+            button.baseColor = new Color(197, 250, 255, 20);
+            button.lowAlpha = 20;
+            button.highAlpha = 40;
         }
 
         public void Action_ForgottenPassword(object sender)
@@ -498,7 +496,7 @@ namespace ReasonLauncher
             bool result = false;
             try
             {
-                result = await downloadVMinterface.CheckIfNewVersionExist();
+                result = await downloadViewModel.CheckIfNewVersionExist();
             }
             catch(Exception ex)
             {
@@ -533,7 +531,7 @@ namespace ReasonLauncher
                     progressBar.currentValue = percent;
                 });
 
-                result = await downloadVMinterface.DownloadApp(progress);
+                result = await downloadViewModel.DownloadApp(progress);
 
             }
             catch (Exception ex)
@@ -564,7 +562,7 @@ namespace ReasonLauncher
                     progressBar.currentValue = percent;
                 });
 
-                result = await downloadVMinterface.DownloadDemo(progress);
+                result = await downloadViewModel.DownloadDemo(progress);
 
             }
             catch (Exception ex)
@@ -593,7 +591,7 @@ namespace ReasonLauncher
                         {
                             try
                             {
-                                result = await downloadVMinterface.CheckIfNewVersionExist();
+                                result = await downloadViewModel.CheckIfNewVersionExist();
 
                                 if (result)
                                 {
@@ -632,7 +630,7 @@ namespace ReasonLauncher
         {
             try
             {
-                bool result = await mainVMinterface.Logout();
+                bool result = await mainWindowViewModel.Logout();
             } catch
             {
 
@@ -667,26 +665,26 @@ namespace ReasonLauncher
                         bool isUriCorrect = Uri.TryCreate(split[0], UriKind.Absolute, out uri)
                           && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
 
-                        string header = "";
-                        string text2 = "";
+                        string url = "";
+                        string description = "";
 
                         if (isUriCorrect)
                         {
-                            header = split[0];
-                            text2 = split[1];
+                            url = split[0];
+                            description = split[1];
                         }
 
-                        string newsImgFile = System.IO.Path.ChangeExtension(file.FullName, ".png");
-                        Texture2D tex2d = null;
+                        string newsImgFile = Path.ChangeExtension(file.FullName, ".png");
+                        Texture2D texture = null;
 
                         if (File.Exists(newsImgFile))
                         {
-                            tex2d = PNGLoader.readTexFromPng(newsImgFile, ImageType.concrete, GraphicsDevice);
+                            texture = PNGLoader.readTexFromPng(newsImgFile, ImageType.concrete, GraphicsDevice);
                         }
 
-                        if (tex2d != null && fileCounter < steamview.Length)
+                        if (texture != null && fileCounter < steamview.Length)
                         {
-                            steamview[fileCounter].SetElement(tex2d, text2, header);
+                            steamview[fileCounter].SetElement(texture, description, url);
                             fileCounter++;
                         }
 
@@ -751,9 +749,9 @@ namespace ReasonLauncher
                 LoadSteamView();
             }
 
-            if (scheduleLunchVisible)
+            if (scheduleLaunchVisible)
             {
-                scheduleLunchVisible = false;
+                scheduleLaunchVisible = false;
                 launchCanvas.setVisibilityFadeSelf(true);
                 downloadCanvas.setVisibilityFadeSelf(false);
             }
@@ -798,14 +796,14 @@ namespace ReasonLauncher
 
             if (oldkeyboard.IsKeyDown(Keys.Tab) && Keyboard.GetState().IsKeyUp(Keys.Tab))
             {
-                bool atLestOneIsActive = false;
+                bool atLeastOneIsActive = false;
                 foreach (InputField inpField in inputFieldList)
                 {
                     if (inpField.hasFocus)
-                        atLestOneIsActive = true;
+                        atLeastOneIsActive = true;
                 }
 
-                if (!atLestOneIsActive)
+                if (!atLeastOneIsActive)
                 {
                     inputFieldList[0].hasFocus = true;
                     inputFieldList[0].ClickResponse();

@@ -14,20 +14,19 @@ internal static class PNGLoader
     /// <summary>
     ///     Loads a texture from a PNG, JPG, or BMP file.
     /// </summary>
-    /// <param name="optArt">The path to the file.</param>
+    /// <param name="path">The path to the file.</param>
     /// <param name="imageType">The type of the image.</param>
     /// <param name="graphics">The GraphicsDevice object.</param>
     /// <returns>Texture2D object.</returns>
-    public static Texture2D readTexFromPng(string optArt, ImageType imageType, GraphicsDevice graphics)
+    public static Texture2D readTexFromPng(string path, ImageType imageType, GraphicsDevice graphics)
     {
-        if (File.Exists(optArt))
+        if (File.Exists(path))
         {
             try
             {
-                using (var f = new FileStream(optArt, FileMode.Open, FileAccess.Read))
+                using (var f = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
-                    var texture2D = Texture2D.FromStream(graphics, f);
-                    return texture2D;
+                    return Texture2D.FromStream(graphics, f);
                 }
             }
             catch
