@@ -211,9 +211,9 @@ namespace FabricGUI
             baseColor.A = (byte)tempAlpha;
 
             if (mouseOver && isPreviewing)
-                phase += (float)elapsed * 2;
+                phase += elapsed * 2;
             else
-                phase -= (float)elapsed * 1.2f;
+                phase -= elapsed * 1.2f;
             phase = MathHelper.Clamp(phase, 0, 1f);
             previewColor = Color.Lerp(previewBaseColor, Color.White, phase);
             moveRegion(elapsed);
@@ -268,8 +268,8 @@ namespace FabricGUI
                         tempWidth = region.Width;
                         tempHeight = (int)(textureBase2.Height * ((float)region.Width / (float)textureBase2.Width));
                     }
-                    spriteBatch.Draw(textureBase2, new Rectangle(region.X + (int)(region.Width / 2) - (tempWidth/2),
-                                                                 region.Y + (int)(region.Height / 2) - (tempHeight/2), tempWidth, tempHeight), previewColor);
+                    spriteBatch.Draw(textureBase2, new Rectangle(region.X + region.Width / 2 - (tempWidth/2),
+                                                                 region.Y + region.Height / 2 - (tempHeight/2), tempWidth, tempHeight), previewColor);
 
                 }
                 else

@@ -101,12 +101,12 @@ namespace FabricGUI
 			this.baseColor.A = (byte)tempAlpha;
 
 			if (mouseOver)
-				phase += (float) elapsed * 4f;
+				phase += elapsed * 4f;
 
 			else
-				phase -= (float) elapsed * 3.2f;
+				phase -= elapsed * 3.2f;
 
-			phase = (float)MathHelper.Clamp(phase, 0, 1);
+			phase = MathHelper.Clamp(phase, 0, 1);
 
 
 			this.moColor.A = (byte) (phase * 255);

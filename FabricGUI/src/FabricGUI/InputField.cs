@@ -114,11 +114,11 @@ namespace FabricGUI
             ToolBox.AnimateAlpha(ref baseColor, lowAlpha, highAlpha, mouseOver, elapsed, 400);
             
             if (mouseOver && isPreviewing)
-                phase += (float)elapsed * 2;
+                phase += elapsed * 2;
             else
-                phase -= (float)elapsed * 1.2f;
+                phase -= elapsed * 1.2f;
 
-            phase = (float)MathHelper.Clamp(phase, 0, 1);
+            phase = MathHelper.Clamp(phase, 0, 1);
 
             previewColor = Color.Lerp(previewBaseColor, Color.White, phase);
 

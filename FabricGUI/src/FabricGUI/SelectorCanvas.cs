@@ -147,7 +147,7 @@ namespace FabricGUI
             if (this.alphaMultiplier != 1)
             {
                 Color auxColor = this.baseColor;
-                auxColor.A = (byte)((float)auxColor.A * this.alphaMultiplier);
+                auxColor.A = (byte)(auxColor.A * this.alphaMultiplier);
                 spriteBatch.Draw(this.textureBase, this.region, auxColor);
 
                 foreach (var element in this.elementList)
@@ -155,7 +155,7 @@ namespace FabricGUI
                     element.Draw(spriteBatch);
                 }
                 auxColor = this.selectionColor;
-                auxColor.A = (byte)((float)auxColor.A * this.alphaMultiplier);
+                auxColor.A = (byte)(auxColor.A * this.alphaMultiplier);
 
                     Vector2 tl = this.selectionBox.Location.ToVector2();
 

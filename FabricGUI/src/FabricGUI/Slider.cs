@@ -302,7 +302,7 @@ namespace FabricGUI
                 spriteBatch.Draw(Assets.white, this.handleRegion, handleColor);
 
                 Color slideColor = handleColor;
-                slideColor.A = (byte)((float)handleColor.A / 3.5f);
+                slideColor.A = (byte)(handleColor.A / 3.5f);
 
                 if(currentValue>=0)
                     spriteBatch.Draw(this.blankTexture, new Rectangle(this.sliderRegion.X,

@@ -154,7 +154,7 @@ namespace FabricGUI
                     for (int i = 0; i < this.wrapedText.textLines.Count; i++)
                     {
                         Color auxColor = this.baseColor;
-                        auxColor.A = (byte)((float)auxColor.A *
+                        auxColor.A = (byte)(auxColor.A *
                             this.alphaMultiplier * MathHelper.Clamp((animationPhase + wrapedText.timers[i]) * lineDuration, 0, 1));
 
                         spriteBatch.DrawString(this.font,

@@ -117,7 +117,7 @@ namespace FabricGUI
                     if (this.alphaMultiplier != 1 && supressAlpha == false)
                     {
                         Color auxColor = this.baseColor;
-                        auxColor.A = (byte)((float)this.baseColor.A *
+                        auxColor.A = (byte)(this.baseColor.A *
                             this.alphaMultiplier);
 
                         spriteBatch.DrawString(this.font,
