@@ -17,6 +17,6 @@ namespace CYROTO.Client
         Task<string> CheckIfNewPatchVersionExist(string manifest, int repetitions = 0);
         Task<(bool status, string result)> CheckIfNewInstallerVersionExist(string clientVersion, int repetitions = 0);
         Task<byte[]> DownloadInstallerFile(string manifest, int repetitions = 0);
-        void UpdateClientWithProgressMessageHandler(ProgressHelper ph);
+        void UpdateClientWithProgressMessageHandler(ProgressHelper progressHelper);
     }
 }

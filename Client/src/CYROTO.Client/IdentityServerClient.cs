@@ -15,8 +15,8 @@ namespace CYROTO.Client
         public IdentityServerClient()
         {
             _client = new HttpClient();
-            var reportedTimeout = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
-            _client.Timeout = reportedTimeout && httpClientTimeSpan > 0 ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
+            var parsed = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
+            _client.Timeout = parsed && httpClientTimeSpan > 0 ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
         }
 
         private async Task SetDiscoveryDocument()

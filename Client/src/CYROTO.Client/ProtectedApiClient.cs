@@ -22,14 +22,14 @@ namespace CYROTO.Client
         public ProtectedApiClient()
         {
             _client = new HttpClient();
-            var reportedTimeout = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
-            _client.Timeout = reportedTimeout ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
+            var parsed = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
+            _client.Timeout = parsed ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
 
-            reportedTimeout = int.TryParse(ConfigurationManager.AppSettings["MaxRequestRepetitions"], out var maxRequestRepetitions);
-            _maxRequestRepetitions = reportedTimeout ? maxRequestRepetitions : _maxRequestRepetitions;
+            parsed = int.TryParse(ConfigurationManager.AppSettings["MaxRequestRepetitions"], out var maxRequestRepetitions);
+            _maxRequestRepetitions = parsed ? maxRequestRepetitions : _maxRequestRepetitions;
 
-            reportedTimeout = int.TryParse(ConfigurationManager.AppSettings["PauseBetweenRequests"], out var pauseBetweenRequests);
-            _pauseBetweenRequests = reportedTimeout ? pauseBetweenRequests : _pauseBetweenRequests;
+            parsed = int.TryParse(ConfigurationManager.AppSettings["PauseBetweenRequests"], out var pauseBetweenRequests);
+            _pauseBetweenRequests = parsed ? pauseBetweenRequests : _pauseBetweenRequests;
 
             var appServerUrl = ConfigurationManager.AppSettings["AppServerUrl"];
             _client.BaseAddress = new Uri(appServerUrl);
@@ -38,16 +38,16 @@ namespace CYROTO.Client
         /// <summary>
         /// Add possibility to progress download status
         /// </summary>
-        public void UpdateClientWithProgressMessageHandler(ProgressHelper ph)
+        public void UpdateClientWithProgressMessageHandler(ProgressHelper progressHelper)
         {
-            var progressHanddler = new ProgressMessageHandler(new HttpClientHandler());
-            progressHanddler.HttpReceiveProgress += (sender, e) => ph.ReportProcess(e.BytesTransferred, e.TotalBytes);
+            var progressHandler = new ProgressMessageHandler(new HttpClientHandler());
+            progressHandler.HttpReceiveProgress += (sender, e) => progressHelper.ReportProcess(e.BytesTransferred, e.TotalBytes);
 
-            _client = new HttpClient( progressHanddler);
+            _client = new HttpClient( progressHandler);
             var appServerUrl = ConfigurationManager.AppSettings["AppServerUrl"];
             _client.BaseAddress = new Uri(appServerUrl);
-            var reportedTimeout = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
-            _client.Timeout = reportedTimeout ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
+            var parsed = int.TryParse(ConfigurationManager.AppSettings["HttpClientTimeSpan"], out var httpClientTimeSpan);
+            _client.Timeout = parsed ? TimeSpan.FromMinutes(httpClientTimeSpan) : TimeSpan.FromMinutes(30);
         }
 
         /// <summary>
@@ -231,8 +231,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {
@@ -259,8 +258,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode} response request message: {response.RequestMessage?.Method} {response.RequestMessage?.RequestUri}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {
@@ -289,8 +287,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {
@@ -317,8 +314,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {
@@ -346,8 +342,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {
@@ -375,8 +370,7 @@ namespace CYROTO.Client
                                              $"{response.ReasonPhrase}: status code={response.StatusCode}", null, "");
                     throw ErrorHelper.StatusCodeToError(response.StatusCode, response.ReasonPhrase);
                 }
-                var mybytearray = await response.Content.ReadAsByteArrayAsync();
-                return mybytearray;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception ex)
             {

@@ -135,8 +135,8 @@ namespace CYROTO.ProjectTools
             if (returnedDefault)
                 return location;
 
-            string appLocation = Path.GetFileName(ConfigurationManager.AppSettings["DefaultPatchPath"]);
-            location += appLocation;
+            string patch = Path.GetFileName(ConfigurationManager.AppSettings["DefaultPatchPath"]);
+            location += patch;
             return location;
         }
 

@@ -21,7 +21,7 @@ namespace CYROTO.ProjectTools
             if (BytesDone > 100)
                 return;
 
-            float actualByteCount = (float)((float)actualProgressBytes - (float)previousCount);
+            float actualByteCount = (float)(actualProgressBytes - previousCount);
 
             BytesDone += (float)(actualByteCount * PercentForOneByte);
 
@@ -32,7 +32,7 @@ namespace CYROTO.ProjectTools
                 sum += (float)wholeByteSize;
             }
             else
-                previousCount = (float)actualProgressBytes;
+                previousCount = actualProgressBytes;
         }
     }
 }

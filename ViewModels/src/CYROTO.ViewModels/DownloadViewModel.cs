@@ -84,9 +84,9 @@ namespace CYROTO.ViewModels
             float bytesDone = 0.0f;
 
             //prepare progress helper for progress message handler
-            ProgressHelper ph = new ProgressHelper(progress, percentForOneByte);
+            ProgressHelper progressHelper = new ProgressHelper(progress, percentForOneByte);
             //prepare progress to api clients
-            await Task.Run(() => _clProtectedApi.UpdateClientWithProgressMessageHandler(ph));
+            await Task.Run(() => _clProtectedApi.UpdateClientWithProgressMessageHandler(progressHelper));
 
             //for each of download file
             for (int i = 0; i < manifestObject.manifestFiles.Count(); i++)
@@ -151,9 +151,9 @@ namespace CYROTO.ViewModels
             float bytesDone = 0.0f;
 
             //prepare progress helper for progress message handler
-            ProgressHelper ph = new ProgressHelper(progress, percentForOneByte);
+            ProgressHelper progressHelper = new ProgressHelper(progress, percentForOneByte);
             //prepare progress to api clients
-            await Task.Run(() => _clProtectedApi.UpdateClientWithProgressMessageHandler(ph));
+            await Task.Run(() => _clProtectedApi.UpdateClientWithProgressMessageHandler(progressHelper));
 
             //for each of download file
             for (int i = 0; i < manifestObject.manifestFiles.Count(); i++)

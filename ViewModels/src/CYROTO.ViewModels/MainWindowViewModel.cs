@@ -51,13 +51,12 @@ namespace CYROTO.ViewModels
 
                 //get patch folder location
                 string patchFolderLocation = await Task.Run(() => AppHelper.GetPatchFolderLocation());
-                string defaultPatchPath = patchFolderLocation;
 
                 //prepare and set patch structure
                 await Task.Run(() => AppHelper.SetBasicPatchFileStructure());
 
                 //generate manifest
-                var patchManifestFromTemp = await Task.Run(() => ManifestHelper.CreateActualAppManifest(defaultPatchPath));
+                var patchManifestFromTemp = await Task.Run(() => ManifestHelper.CreateActualAppManifest(patchFolderLocation));
 
                 //ask for new version of patch
                 string differencialPatchManifest = await Task.Run(() => _clProtectedApi.CheckIfNewPatchVersionExist(patchManifestFromTemp));
@@ -74,8 +73,8 @@ namespace CYROTO.ViewModels
                     bool ret = true;
                     var actualManifest = manifestObject.manifestFiles[i];
                     //prepare location
-                    string path = ManifestHelper.GetLocation(defaultPatchPath, actualManifest);
-                    if (!IsInsideFolder(defaultPatchPath, path))
+                    string path = ManifestHelper.GetLocation(patchFolderLocation, actualManifest);
+                    if (!IsInsideFolder(patchFolderLocation, path))
                         return false;
                     //switch based on state - add, remove, update
                     switch (actualManifest.state)
@@ -211,8 +210,7 @@ namespace CYROTO.ViewModels
         {
             try
             {
-                bool ret = await CredentialController.DeleteCredential();
-                return ret;
+                return await CredentialController.DeleteCredential();
             }
             catch (Exception ex)
             {
@@ -225,8 +223,7 @@ namespace CYROTO.ViewModels
         {
             try
             {
-                bool result = await CredentialController.DeleteAllCredential();
-                return result;
+                return await CredentialController.DeleteAllCredential();
             }
             catch (Exception ex)
             {

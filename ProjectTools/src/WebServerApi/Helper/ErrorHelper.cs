@@ -43,7 +43,7 @@ namespace WebServerApi.Helper
         }
         public static bool CheckIfStatusCodeIsServerSide(HttpStatusCode StatusCode)
         {
-            if (((int)StatusCode >= 500 || StatusCode == (HttpStatusCode)429))
+            if (((int)StatusCode >= 500 || StatusCode == HttpStatusCode.TooManyRequests))
             {
                 return true;
             }

@@ -53,8 +53,7 @@ namespace WebServerApi.Helpers
                         StringWriter sw = new StringWriter();
                         XmlTextWriter tx = new XmlTextWriter(sw);
                         doc.WriteTo(tx);
-                        string str = sw.ToString();
-                        return str;
+                        return sw.ToString();
                     }
                     return "";
                 }
@@ -125,10 +124,10 @@ namespace WebServerApi.Helpers
                     manifestDif.manifestFiles.Add(actualMainFile);
                 }
 
-                var existeInSecondButNotManiFiles = secondForCompare.manifestFiles.Where(x => x.isChecked == false);
-                existeInSecondButNotManiFiles.ToList().ForEach(x => x.state = ManifestFileState.REMOVE);
-                if (existeInSecondButNotManiFiles.Any())
-                    manifestDif.manifestFiles.AddRange(existeInSecondButNotManiFiles);
+                var existInSecondButNotInMainFiles = secondForCompare.manifestFiles.Where(x => x.isChecked == false);
+                existInSecondButNotInMainFiles.ToList().ForEach(x => x.state = ManifestFileState.REMOVE);
+                if (existInSecondButNotInMainFiles.Any())
+                    manifestDif.manifestFiles.AddRange(existInSecondButNotInMainFiles);
 
                 if (!manifestDif.manifestFiles.Any())
                     return null;
@@ -197,8 +196,7 @@ namespace WebServerApi.Helpers
          
             StringReader sr = new StringReader(xml);
 
-            var result = (ManifestFiles)deserializer.Deserialize(sr);
-            return result;
+            return (ManifestFiles)deserializer.Deserialize(sr);
         }
 
         public static ManifestFile DeserializeItem(string xml)
@@ -207,8 +205,7 @@ namespace WebServerApi.Helpers
 
             StringReader sr = new StringReader(xml);
 
-            var result = (ManifestFile)deserializer.Deserialize(sr);
-            return result;
+            return (ManifestFile)deserializer.Deserialize(sr);
         }
 
         public static ManifestFiles PostprocessFileSizes (ManifestFiles manifest)
