@@ -149,10 +149,10 @@ namespace CYROTO.ProjectTools
 
                 RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64bit ? RegistryView.Registry64 : RegistryView.Registry32);
                 RegistryKey softwareKey = key.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
-                string[] ar = softwareKey.GetSubKeyNames();
-                for (int j = 0; j < ar.Length; j++)
+                string[] subKeyNames = softwareKey.GetSubKeyNames();
+                for (int j = 0; j < subKeyNames.Length; j++)
                 {
-                    RegistryKey appkey = softwareKey.OpenSubKey(ar[j]);
+                    RegistryKey appkey = softwareKey.OpenSubKey(subKeyNames[j]);
                     if (appkey.GetValue("DisplayName")?.ToString() == name)
                     {
                         return appkey.GetValue("InstallLocation").ToString();
