@@ -217,6 +217,10 @@ namespace FabricGUI
                             Color tempBaseColor = baseColor;
                             tempBaseColor.A = (byte)(tempBaseColor.A * alphaMultiplier);
                             spriteBatch.Draw(textureBase, region, tempBaseColor);
+
+                            Rectangle tempSquareRect = new Rectangle(region.X, region.Y, region.Height, region.Height);
+                            spriteBatch.Draw(textureBase, tempSquareRect, tempBaseColor);
+                            spriteBatch.Draw(textureImage, tempSquareRect, imageSource, Color.White * alphaMultiplier);
                         }
                         else
                         {

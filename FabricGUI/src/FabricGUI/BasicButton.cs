@@ -112,7 +112,7 @@ namespace FabricGUI
             this.font = font;
             this.fontColor = fontColor;
 
-            try { textSize = font.MeasureString(name); } catch { textSize = new Vector2((region.Width / 2) + 4, (region.Height / 2) + 4); }
+            try { textSize = font.MeasureString(name); } catch { textSize = new Vector2((width / 2) + 4, (height / 2) + 4); }
 
 
             region = new Rectangle(posX, posY, width, height);
@@ -139,7 +139,7 @@ namespace FabricGUI
             this.font = font;
             this.fontColor = fontColor;
 
-            try { textSize = font.MeasureString(name); } catch { textSize = new Vector2((region.Width / 2) + 4, (region.Height / 2) + 4); }
+            try { textSize = font.MeasureString(name); } catch { textSize = new Vector2((width / 2) + 4, (height / 2) + 4); }
 
 
             region = new Rectangle(posX, posY, width, height);
@@ -170,7 +170,7 @@ namespace FabricGUI
                 textSize = font.MeasureString(name);
                 textSize.Y -= fontVerticalOffset * 2;
             }
-            catch { textSize = new Vector2((region.Width / 2) + 4, (region.Height / 2) + 4 + (fontVerticalOffset * 2)); }
+            catch { textSize = new Vector2((width / 2) + 4, (height / 2) + 4 + (fontVerticalOffset * 2)); }
 
 
             region = new Rectangle(posX, posY, width, height);

@@ -557,7 +557,7 @@ namespace FabricGUI
 
             this.baseColor = new Color(255, 255, 255, 140);
             this.baseColor = color;
-            color.A = 140;
+            this.baseColor.A = 140;
 
             this.posX = posX;
             this.posY = posY;

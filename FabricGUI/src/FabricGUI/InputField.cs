@@ -284,7 +284,7 @@ namespace FabricGUI
                     case TextInputType.nonUTFchars:
                         if (character != '\t' && (char.IsLetterOrDigit(character) || char.IsWhiteSpace(character) || character == '_') || character == '-')
                         {
-                            if (Regex.IsMatch(character.ToString(), "[a-z]", RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(character.ToString(), "[a-z0-9_\\s-]", RegexOptions.IgnoreCase))
                                 this._inputFieldValue += character;
                         }
                         else

@@ -128,7 +128,7 @@ namespace FabricGUI
             switch (verticalAligment)
             {
                 case VerticalAlignment.top:
-                    textPosition = new Vector2(0, (float)Math.Round(textSize.Y) + textOffset);
+                    textPosition = new Vector2(0, textOffset);
                     break;
                 case VerticalAlignment.center:
                     textPosition = new Vector2(0, (float)Math.Round(region.Height / 2 - textSize.Y / 2) + textOffset);
@@ -163,7 +163,7 @@ namespace FabricGUI
             switch (verticalAligment)
             {
                 case VerticalAlignment.top:
-                    textPosition = new Vector2(0, (float)Math.Round(textSize.Y) + textOffset);
+                    textPosition = new Vector2(0, textOffset);
                     break;
                 case VerticalAlignment.center:
                     textPosition = new Vector2(0, (float)Math.Round(region.Height / 2 - textSize.Y / 2) + textOffset);

@@ -313,7 +313,7 @@ namespace FabricGUI
             elapsedRegion = 0;
             animateRegion = true;
 
-            maxValue = headPosition - scrollLength;
+            maxValue = Math.Max(headPosition - scrollLength, 0);
             sliderValue = maxValue * sliderPercentage;
         }
 
@@ -349,7 +349,7 @@ namespace FabricGUI
             elapsedRegion = 0;
             animateRegion = true;
 
-            maxValue = headPosition - scrollLength;
+            maxValue = Math.Max(headPosition - scrollLength, 0);
             sliderValue = Math.Max(maxValue, 0);
         }
 

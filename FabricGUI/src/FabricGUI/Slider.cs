@@ -218,7 +218,7 @@ namespace FabricGUI
             }
 
 
-            int colorDiff = this.baseColor.A;
+            int colorDiff = this.handleColor.A;
 
             if (mouseOver)
             {
@@ -308,8 +308,8 @@ namespace FabricGUI
                     spriteBatch.Draw(this.blankTexture, new Rectangle(this.sliderRegion.X,
                     sliderRegion.Y, (this.handleRegion.X - this.sliderRegion.X),
                     sliderHeight), slideColor);
-                else spriteBatch.Draw(this.blankTexture, new Rectangle(this.sliderRegion.X + this.handleRegion.X - this.handleWidth/4 ,
-                   sliderRegion.Y, (this.sliderRegion.X + this.sliderWidth) - (sliderRegion.X + this.handleRegion.X) + this.handleWidth / 4,
+                else spriteBatch.Draw(this.blankTexture, new Rectangle(this.handleRegion.X - this.handleWidth/4 ,
+                   sliderRegion.Y, (this.sliderRegion.X + this.sliderWidth) - this.handleRegion.X + this.handleWidth / 4,
                    sliderHeight), slideColor);
 
                 spriteBatch.DrawString(font, Math.Round(currentValue, precision).ToString(),

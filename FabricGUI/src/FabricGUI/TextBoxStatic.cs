@@ -48,7 +48,7 @@ namespace FabricGUI
             float lineSpacing = font.LineSpacing;
             try
             {
-                textSize = font.MeasureString(name);
+                textSize = font.MeasureString(ToolBox.WrapText(font, name, region.Width - (2 * innerBorder)));
             }
             catch
             {
@@ -56,6 +56,7 @@ namespace FabricGUI
             }
 
             this.textOffset = textOffset;
+            this.verticalAligment = verticalAligment;
 
             switch (verticalAligment)
             {
@@ -80,6 +81,11 @@ namespace FabricGUI
 
             this.wrapedText = ToolBox.WrapText(font, input, region.Width - (2 * this.innerBorder));
             this.height = (int)(font.MeasureString(wrapedText).Y);
+            textSize = font.MeasureString(wrapedText);
+            if (verticalAligment == VerticalAlignment.center)
+                textPosition.Y = (int)Math.Round((double)region.Height / 2 - textSize.Y / 2) + textOffset;
+            else if (verticalAligment == VerticalAlignment.bottom)
+                textPosition.Y = (int)Math.Round((double)region.Height - textSize.Y) - textOffset;
         }
         public override void reposition(
             int posX,
