@@ -112,17 +112,22 @@ namespace Logger
         }
 
         static Thread _thread = new Thread(ClearQueue);
+        static bool _clearing = false;
 
         private static void FillQueue(MethodBase method, string note, string parameters, LogTypes logTypes, Exception ex = null, string userName = null)
         {
             try
             {
-                lock (((ICollection)_logMsgQueue).SyncRoot) { _logMsgQueue.Enqueue(new LogMessage() { Exception = ex, LogTypes = logTypes, Method = method, Note = note, Parameters = parameters, UserName = userName }); }
-
-                if (_thread.ThreadState != ThreadState.Running)
+                lock (((ICollection)_logMsgQueue).SyncRoot)
                 {
-                    _thread = new Thread(ClearQueue);
-                    _thread.Start();
+                    _logMsgQueue.Enqueue(new LogMessage() { Exception = ex, LogTypes = logTypes, Method = method, Note = note, Parameters = parameters, UserName = userName });
+
+                    if (!_clearing)
+                    {
+                        _clearing = true;
+                        _thread = new Thread(ClearQueue);
+                        _thread.Start();
+                    }
                 }
             }
             catch (Exception exception)
@@ -149,6 +154,7 @@ namespace Logger
                         // ignored
                     }
                 }
+                _clearing = false;
             }
         }
 
