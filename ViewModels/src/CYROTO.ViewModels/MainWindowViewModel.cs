@@ -194,7 +194,7 @@ namespace CYROTO.ViewModels
                 string password = Encoding.UTF8.GetString(decryptedPasswordBytes);
 
                 //get login
-                byte[] loginBytes = Encoding.ASCII.GetBytes(credential.UserName);
+                byte[] loginBytes = Encoding.UTF8.GetBytes(credential.UserName);
                 string login = Encoding.UTF8.GetString(loginBytes);
 
                 return (login, password);

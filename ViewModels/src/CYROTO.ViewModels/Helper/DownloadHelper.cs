@@ -14,7 +14,6 @@ namespace CYROTO.ViewModels.Helper
     public class DownloadHelper
     {
         private readonly IProtectedApiClient _clProtectedApi;
-        private Stopwatch sw = new Stopwatch();
         public DownloadHelper(IProtectedApiClient clProtectedApi)
         {
             _clProtectedApi = clProtectedApi;
@@ -142,9 +141,8 @@ namespace CYROTO.ViewModels.Helper
             
         }
 
-        public async Task<bool> AddDemoFileAsync(ManifestFile actualManifest, string path)
+        public async Task<bool> AddDemoFileAsync(ManifestFile actualManifest, string path, int tryCount = 0)
         {
-            int tryCount = 10;
             try
             {
                 if (actualManifest is null)
@@ -152,7 +150,7 @@ namespace CYROTO.ViewModels.Helper
 
                 var stringManifest = await Task.Run(() => ManifestHelper.SerializeItem(actualManifest));
 
-                sw.Start(); 
+                Stopwatch sw = Stopwatch.StartNew();
                 var fileBytes = await _clProtectedApi.DownloadDemoFile(stringManifest, 0);
                 sw.Stop();
                 if (fileBytes is null)
@@ -174,7 +172,7 @@ namespace CYROTO.ViewModels.Helper
                 if (tryCount < 3)
                 {
                     tryCount++;
-                    return await AddDemoFileAsync(actualManifest, path);
+                    return await AddDemoFileAsync(actualManifest, path, tryCount);
                 }
 
                 Log.Error(MethodBase.GetCurrentMethod(), string.Empty, "", ex, "");
