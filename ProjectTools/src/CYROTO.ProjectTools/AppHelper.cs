@@ -147,12 +147,12 @@ namespace CYROTO.ProjectTools
                 if (!OperatingSystem.IsWindows())
                     return Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
 
-                RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64bit ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey softwareKey = key.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64bit ? RegistryView.Registry64 : RegistryView.Registry32);
+                using RegistryKey softwareKey = key.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
                 string[] subKeyNames = softwareKey.GetSubKeyNames();
                 for (int j = 0; j < subKeyNames.Length; j++)
                 {
-                    RegistryKey appkey = softwareKey.OpenSubKey(subKeyNames[j]);
+                    using RegistryKey appkey = softwareKey.OpenSubKey(subKeyNames[j]);
                     if (appkey.GetValue("DisplayName")?.ToString() == name)
                     {
                         return appkey.GetValue("InstallLocation").ToString();

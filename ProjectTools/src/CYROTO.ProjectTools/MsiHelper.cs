@@ -8,12 +8,13 @@ namespace CYROTO.ProjectTools
     {
         public static string GetMsiVersionInfo(string fileName)
         {
+            View view = null;
             try
             {
                 Type installerType = System.Type.GetTypeFromProgID("WindowsInstaller.Installer");
                 Installer installer = (Installer)Activator.CreateInstance(installerType);
                 Database database = installer.OpenDatabase(fileName, 0);
-                View view = database.OpenView("SELECT `Value` FROM `Property` WHERE `Property`='ProductVersion'");
+                view = database.OpenView("SELECT `Value` FROM `Property` WHERE `Property`='ProductVersion'");
                 Record record = null;
 
                 view.Execute(record);
@@ -21,14 +22,16 @@ namespace CYROTO.ProjectTools
 
                 string result = (record[1]).ToString();
 
-                view.Close();
-
                 return result;
             }
             catch(Exception ex)
             {
                 Logger.Log.Error(MethodBase.GetCurrentMethod(), string.Empty, "", ex, "");
                 throw ex;
+            }
+            finally
+            {
+                view?.Close();
             }
         }
     }

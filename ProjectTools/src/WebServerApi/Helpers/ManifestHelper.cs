@@ -72,6 +72,8 @@ namespace WebServerApi.Helpers
             {
                 ManifestFiles mainFiles = DeserializeCollection(mainManifest);
                 ManifestFiles secondForCompare = DeserializeCollection(manifestForCompare);
+                if (secondForCompare.manifestFiles.Count != mainFiles.manifestFiles.Count)
+                    return false;
 
                 for (int i = 0; i < mainFiles.manifestFiles.Count; i++)
                 {
