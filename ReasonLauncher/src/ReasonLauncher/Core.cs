@@ -501,6 +501,7 @@ namespace ReasonLauncher
             catch(Exception ex)
             {
                 PulseMessage(ex.Message);
+                return;
             }
 
 
